@@ -1,0 +1,99 @@
+using System.ComponentModel;
+using NationalInstruments.SystemLink.Clients.TestMonitor;
+using NationalInstruments.TestStand.Interop.API;
+using NationalInstruments.TestStand.SeqEdit.Support;
+
+namespace NationalInstruments.Skyline.TestMonitorClient.Steps
+{
+    /// <summary>
+    /// Step type settings for "Send Email" step type
+    /// </summary>
+    public partial class EmailStepTypeSettingsPanel: StepTypeSettingsPanel
+    {
+        /// <summary>
+        /// Required designer variable.
+        /// </summary>
+        private IContainer components = null;
+
+        /// <summary>
+        /// Builds the child controls; Initialize and RefreshContents assume these fields already
+        /// exist.
+        /// </summary>
+        public EmailStepTypeSettingsPanel()
+        {
+            InitializeComponent();
+        }
+
+        /// <summary>
+        /// Runs once to configure the controls; base.Initialize is called first so the base panel
+        /// is ready before the controls are bound.
+        /// </summary>
+        protected override void Initialize()
+        {
+            base.Initialize();
+
+            // Specify the expected type of the expression that is being edited.
+            recipientExpressionTextBox.SetValidEvaluationTypes(Engine.NewEvaluationTypes(4));
+            // Unlike the recipient box, the ID boxes share the evaluation type 4100 and allow an
+            // empty expression, matching their labels as optional fields.
+            templateIdExpressionTextBox.SetValidEvaluationTypes(Engine.NewEvaluationTypes(4100));
+            templateIdExpressionTextBox.AllowEmpty = true;
+            addressGroupIdExpressionTextBox.SetValidEvaluationTypes(Engine.NewEvaluationTypes(4100));
+            addressGroupIdExpressionTextBox.AllowEmpty = true;
+            notificationStrategyIdExpressionTextBox.SetValidEvaluationTypes(Engine.NewEvaluationTypes(4100));
+            notificationStrategyIdExpressionTextBox.AllowEmpty = true;
+
+            // Assign a property specifier to controls that edit simple step properties so that the control can automatically refresh.
+            recipientExpressionTextBox.PropertySpecifier = PropertyObjectCollectionBase.GetPropertySpecifier("RecipientExpr");
+            // These names must match the step type's property names, or the controls bind to
+            // nothing and do not refresh.
+            templateIdExpressionTextBox.PropertySpecifier = PropertyObjectCollectionBase.GetPropertySpecifier("TemplateId");
+            addressGroupIdExpressionTextBox.PropertySpecifier = PropertyObjectCollectionBase.GetPropertySpecifier("AddressGroupId");
+            notificationStrategyIdExpressionTextBox.PropertySpecifier = PropertyObjectCollectionBase.GetPropertySpecifier("NotificationStrategyId");
+            sendImmediatelyCheckBox.PropertySpecifier = PropertyObjectCollectionBase.GetPropertySpecifier("SendImmediately");
+            sendOnPassedCheckBox.PropertySpecifier = PropertyObjectCollectionBase.GetPropertySpecifier("SendOnPassed");
+            sendOnTerminatedCheckBox.PropertySpecifier = PropertyObjectCollectionBase.GetPropertySpecifier("SendOnTerminated");
+            sendOnFailedCheckBox.PropertySpecifier = PropertyObjectCollectionBase.GetPropertySpecifier("SendOnFailed");
+            sendOnErroredCheckBox.PropertySpecifier = PropertyObjectCollectionBase.GetPropertySpecifier("SendOnErrored");
+        }
+
+        protected override void RefreshContents(RefreshReasons refreshReason)
+        {
+            // The edit context may not be a PropertyObject, in which case the cast yields null and
+            // the expression boxes get a null context.
+            PropertyObject pEditContext = SelectedSteps.EditManager.EditContext as PropertyObject;
+
+            // Only the expression boxes take a context; the check boxes rely on their property
+            // specifiers alone.
+            recipientExpressionTextBox.Context = pEditContext;
+            templateIdExpressionTextBox.Context = pEditContext;
+            addressGroupIdExpressionTextBox.Context = pEditContext;
+            notificationStrategyIdExpressionTextBox.Context = pEditContext;
+
+            // Refresh the controls so that they show the correct values from the model
+            recipientExpressionTextBox.RefreshControlValue();
+            // Every bound control is refreshed so a newly selected step never shows values left
+            // over from the previous one.
+            templateIdExpressionTextBox.RefreshControlValue();
+            addressGroupIdExpressionTextBox.RefreshControlValue();
+            notificationStrategyIdExpressionTextBox.RefreshControlValue();
+            sendImmediatelyCheckBox.RefreshControlValue();
+            sendOnPassedCheckBox.RefreshControlValue();
+            sendOnTerminatedCheckBox.RefreshControlValue();
+            sendOnFailedCheckBox.RefreshControlValue();
+            sendOnErroredCheckBox.RefreshControlValue();
+        }
+
+        /// <summary>
+        /// Clean up any resources being used.
+        /// </summary>
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && (components != null))
+            {
+                components.Dispose();
+            }
+            base.Dispose(disposing);
+        }
+    }
+}

@@ -1,0 +1,33 @@
+using NationalInstruments.TestStand.GUIPlugins.EmbeddedGUI;
+using NationalInstruments.TestStand.SeqEdit.Support;
+
+namespace NationalInstruments.Skyline.TestMonitorClient.Steps
+{
+	/// <summary>
+	/// Adds the settings tab for the Get Notification Strategies step type. TextExpr is a TestStand
+	/// expression, so the tab title keeps its embedded quotes.
+	/// </summary>
+	public class GetNotificationStrategiesStepTypeSettingsPanelInfo : StepTypeEditPanelTabInfo
+	{
+		public override StepSettingsPanel CreatePanel()
+		{
+			return new GetNotificationStrategiesStepTypeSettingsPanel();
+		}
+
+		public override string IconName
+		{
+			get
+			{
+				return (@"NI_TestMonitorClient\TestMonitorClient.ico");
+			}
+		}
+
+		public override string TextExpr
+		{
+			get
+			{
+				return ("\"Get Notification Strategies\"");
+			}
+		}
+	}
+}
