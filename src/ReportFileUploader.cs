@@ -27,7 +27,7 @@ namespace NationalInstruments.Skyline.TestMonitorClient
         public ReportFileUploader(Reporter reporter, IFileUploader fallback) : base(fallback)
         {
             _testMonitor = reporter.TestMonitor;
-            // This constructor does not set _minionId, so uploads made through it pass null.
+            _minionId = reporter.MinionId;
             this.UseFallback = reporter.IsOffline;
         }
 

@@ -125,7 +125,7 @@ namespace NationalInstruments.Skyline.TestMonitorClient
             _knownReports = new Dictionary<string, List<string>>();
             _minionId = GetMinionId();
             _overallCreatedResultIds = new List<string>();
-            _assetUtilizationTracker = new AssetUtilizationTracker();
+            _assetUtilizationTracker = new AssetUtilizationTracker(_minionId);
 
             // A missing minion id counts as an error only when store-and-forward is disabled.
             if (_minionId == null && !GlobalPluginOptions.Instance.StoreAndForwardEnabled)
@@ -163,6 +163,7 @@ namespace NationalInstruments.Skyline.TestMonitorClient
             _socketStatusManager = null;
             // A new GUID per result keeps ids from resumed executions distinct.
             _executionId = Guid.NewGuid().ToString();
+            _resultId = null;
             _rootStepId = null;
             _resumed = false;
         }
@@ -265,8 +266,8 @@ namespace NationalInstruments.Skyline.TestMonitorClient
                     _overallCreatedResultIds.Add(resultResponse.Id);
                 }
 
-                // _resultId keeps the previous run's value if data reporting is disabled, because
-                // InitializeForResult does not clear it.
+                // _resultId stays null if data reporting is disabled, because InitializeForResult
+                // clears it.
                 _socketStatusManager = new SocketStatusManager(_resultId, _result, _systemName, StatusType.RUNNING, IsOffline);
                 ReporterRegistry.Instance.RegisterReporter(this);
             }
@@ -319,9 +320,7 @@ namespace NationalInstruments.Skyline.TestMonitorClient
 
             try
             {
-                // A resumed run always passes true for the socket status manager's offline
-                // argument, whatever IsOffline is.
-                _socketStatusManager = new SocketStatusManager(_resultId, _result, _systemName, StatusType.RUNNING, true);
+                _socketStatusManager = new SocketStatusManager(_resultId, _result, _systemName, StatusType.RUNNING, IsOffline);
                 ReporterRegistry.Instance.RegisterReporter(this);
             }
             catch (ApiException e)
@@ -548,9 +547,8 @@ namespace NationalInstruments.Skyline.TestMonitorClient
                 }
             }
 
-            // The asset report wait is nested under the SystemSoftwareReports option, so with only
-            // AssetReports enabled its task is never awaited.
-            if (GlobalPluginOptions.Instance.ReportUploadOptions.SystemSoftwareReports)
+            // Either report kind is awaited; a task whose option is off is null.
+            if (GlobalPluginOptions.Instance.ReportUploadOptions.SystemSoftwareReports || GlobalPluginOptions.Instance.ReportUploadOptions.AssetReports)
             {
                 try
                 {
@@ -602,6 +600,9 @@ namespace NationalInstruments.Skyline.TestMonitorClient
 
         public void TrackReportPath(NationalInstruments.TestStand.Interop.API.PropertyObject plugins, NationalInstruments.TestStand.Interop.API.PropertyObject runtimeVariables, int socketIndex)
         {
+            // The run is over, so its utilization ends whether or not a report is found.
+            _assetUtilizationTracker.StopTrackingSystemUtilization();
+
             if (!GlobalPluginOptions.Instance.ReportUploadOptions.Enabled)
             {
                 return;
@@ -633,10 +634,6 @@ namespace NationalInstruments.Skyline.TestMonitorClient
             {
                 return;
             }
-
-            // Tracking stops only after a report path is found. An early return above leaves it
-            // running.
-            _assetUtilizationTracker.StopTrackingSystemUtilization();
         }
 
         [SuppressMessage("Design", "CA1024:Use properties where appropriate", Justification = "Want to avoid breaking TS adapter")]
@@ -789,9 +786,8 @@ namespace NationalInstruments.Skyline.TestMonitorClient
 
             var stepId = GetStepId(result);
 
-            // Once a run is resumed, stepId carries the GUID prefix while the module parameter
-            // keys are plain numbers. The lookup then misses and the step gets empty inputs and
-            // outputs.
+            // Once a run is resumed, stepId and the module parameter keys both carry the GUID
+            // prefix.
             if (!parsedModuleInputs.TryGetValue(stepId, out List<NamedValue> inputs))
             {
                 inputs = new List<NamedValue>();
@@ -887,10 +883,9 @@ namespace NationalInstruments.Skyline.TestMonitorClient
             {
                 var subStep = moduleParameters.GetPropertyObjectByOffset(i, 0);
 
-                // The key is the numeric Id converted with the current culture. It has to match
-                // the text that FullyQualifiedId produces for a step, or the step gets empty
-                // inputs and outputs.
-                var key = subStep.GetValNumber("Id", 0).ToString();
+                // The key has to match the text that FullyQualifiedId produces for a step, or the
+                // step gets empty inputs and outputs.
+                var key = FullyQualifiedId((int)subStep.GetValNumber("Id", 0));
                 moduleInputs[key] = new Dictionary<string, NationalInstruments.TestStand.Interop.API.PropertyObject>();
 
                 var parameters = subStep.GetPropertyObject("Parameters", 0);
@@ -924,7 +919,7 @@ namespace NationalInstruments.Skyline.TestMonitorClient
             {
                 var subStep = moduleParameters.GetPropertyObjectByOffset(i, 0);
 
-                var key = subStep.GetValNumber("Id", 0).ToString();
+                var key = FullyQualifiedId((int)subStep.GetValNumber("Id", 0));
                 moduleOutputs[key] = new Dictionary<string, NationalInstruments.TestStand.Interop.API.PropertyObject>();
 
                 var parameters = subStep.GetPropertyObject("Parameters", 0);

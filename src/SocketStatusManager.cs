@@ -91,7 +91,7 @@ namespace NationalInstruments.Skyline.TestMonitorClient
             // Stale tags are disabled before this socket's tag is written, so when the index is at
             // or above the socket count the Disabled write is overwritten by the initial status in
             // the next call.
-            MarkStaleTagsAsDisabled(testSocketCount);
+            MarkStaleTagsAsDisabled(result.SystemId, testSocketCount);
 
             // The initial status is written even when it equals the default, so a reused tag path
             // shows this result rather than the previous one.
@@ -210,14 +210,14 @@ namespace NationalInstruments.Skyline.TestMonitorClient
         /// greater than or equal to the current count of test sockets in the system.
         /// Does not actually delete the tags to preserve their history.
         /// </summary>
+        /// <param name="systemId">Id of the system, which starts the path of its tags.</param>
         /// <param name="activeTestSocketsPropertyValue">The current count of test sockets as a string.</param>
-        private void MarkStaleTagsAsDisabled(string activeTestSocketsPropertyValue)
+        private void MarkStaleTagsAsDisabled(string systemId, string activeTestSocketsPropertyValue)
         {
             try
             {
-                // Every tag with the socket-status keyword is returned, across all systems, not
-                // only this one.
-                var tags = _tagManager.Query(null, new List<string>() { "nitmSocketStatus" }, null);
+                // Only this system's tags with the socket-status keyword are returned.
+                var tags = _tagManager.Query(systemId + ".*", new List<string>() { "nitmSocketStatus" }, null);
                 if (tags == null)
                 {
                     return;

@@ -476,6 +476,25 @@ namespace NationalInstruments.Skyline.TestMonitorClient.Api
 
             public SharedProperties Properties;
 
+            /// <summary>
+            /// A null status is sent as IntPtr.Zero, so the update leaves the stored status alone.
+            /// </summary>
+            public SharedResultUpdateRequest(ResultUpdateRequest update) : this(
+                update.Id,
+                update.Status == null ? (SharedStatus?)null : new SharedStatus(update.Status),
+                update.StartedAt,
+                update.ProgramName,
+                update.SystemId,
+                update.HostName,
+                update.Operator,
+                update.SerialNumber,
+                update.PartNumber,
+                update.TotalTimeInSeconds,
+                update.Keywords,
+                update.Properties,
+                update.FileIds)
+            { }
+
             private SharedResultUpdateRequest(
             string id,
             SharedStatus? status,
@@ -547,6 +566,21 @@ namespace NationalInstruments.Skyline.TestMonitorClient.Api
             public string DataModel;
 
             public IntPtr Data;
+
+            public SharedTestStep(StepCreateRequest step) : this(
+                step.StepId,
+                step.ParentId,
+                step.ResultId,
+                step.Name,
+                step.StepType,
+                step.StartedAt,
+                step.TotalTimeInSeconds,
+                step.Inputs == null ? (SharedNamedValueArray?)null : new SharedNamedValueArray(step.Inputs),
+                step.Outputs == null ? (SharedNamedValueArray?)null : new SharedNamedValueArray(step.Outputs),
+                step.Status == null ? (SharedStatus?)null : new SharedStatus(step.Status),
+                step.DataModel,
+                step.Data == null ? (SharedStepData?)null : new SharedStepData(step.Data))
+            { }
 
             /// <summary>
             /// Each optional part is copied into its own unmanaged block, or left as IntPtr.Zero
@@ -624,6 +658,20 @@ namespace NationalInstruments.Skyline.TestMonitorClient.Api
             public string DataModel;
 
             public IntPtr Data;
+
+            public SharedStepUpdateRequest(StepUpdateRequest update) : this(
+                update.StepId,
+                update.ResultId,
+                update.Name,
+                update.StepType,
+                update.StartedAt,
+                update.TotalTimeInSeconds,
+                update.Inputs == null ? (SharedNamedValueArray?)null : new SharedNamedValueArray(update.Inputs),
+                update.Outputs == null ? (SharedNamedValueArray?)null : new SharedNamedValueArray(update.Outputs),
+                update.Status == null ? (SharedStatus?)null : new SharedStatus(update.Status),
+                update.DataModel,
+                update.Data == null ? (SharedStepData?)null : new SharedStepData(update.Data))
+            { }
 
             /// <summary>
             /// Same layout as SharedTestStep but with no ParentId, so the two structs cannot be

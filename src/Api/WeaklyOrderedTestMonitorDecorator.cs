@@ -28,10 +28,12 @@ namespace NationalInstruments.Skyline.TestMonitorClient.Api
 
         public ResultResponse CreateTestResult(ResultCreateRequest request)
         {
-            // A new result starts a fresh step tree; deferred pools are not cleared here, so
-            // entries waiting on a parent that never arrives stay held.
+            // A new result starts a fresh step tree; entries still waiting on a parent of the
+            // previous result are dropped with it.
             _createdSteps.Clear();
             _deferredSteps.Clear();
+            _deferredCreationPool.Clear();
+            _deferredUpdatePool.Clear();
             return Inner.CreateTestResult(request);
         }
 

@@ -5,8 +5,6 @@ namespace NationalInstruments.Skyline.TestMonitorClient.Steps
 
     using NationalInstruments.TestStand.SeqEdit.Support;
     using NationalInstruments.TestStand.Interop.API;
-    using NationalInstruments.TestStand.Interop.UI;
-    using NationalInstruments.TestStand.Interop.UI.Ax;
 
     public partial class AddKeywordStepTypeSettingsPanel : NationalInstruments.TestStand.SeqEdit.Support.StepTypeSettingsPanel
     {
@@ -53,7 +51,7 @@ namespace NationalInstruments.Skyline.TestMonitorClient.Steps
         #endregion
     }
 
-    internal class AddKeywordStepTypeSettingsPanelInfo : StepTypeEditPanelTabInfo
+    public class AddKeywordStepTypeSettingsPanelInfo : StepTypeEditPanelTabInfo
     {
         #region Public Override Properties
 

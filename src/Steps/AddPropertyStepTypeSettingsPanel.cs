@@ -5,8 +5,6 @@ namespace NationalInstruments.Skyline.TestMonitorClient.Steps
 
     using NationalInstruments.TestStand.SeqEdit.Support;
     using NationalInstruments.TestStand.Interop.API;
-    using NationalInstruments.TestStand.Interop.UI;
-    using NationalInstruments.TestStand.Interop.UI.Ax;
 
     public partial class AddPropertyStepTypeSettingsPanel : NationalInstruments.TestStand.SeqEdit.Support.StepTypeSettingsPanel
     {

@@ -13,10 +13,9 @@ namespace NationalInstruments.Skyline.TestMonitorClient.Steps
     public class EmailNotificationControlEndpoint : AdapterVisibleEndpoint<EmailNotificationControlEndpoint>
     {
         /// <summary>
-        /// The zone suffix is literal text in the format; it is appended to the timestamp whatever
-        /// the actual zone of StartedAt is.
+        /// StartedAt is kept in UTC, which the literal zone suffix states.
         /// </summary>
-        private const string DateTimeFormat = "MMMM dd, yyyy hh:mm:ss tt CDT";
+        private const string DateTimeFormat = "MMMM dd, yyyy hh:mm:ss tt 'UTC'";
         /// <summary>
         /// Formats the run time with two decimals, for example 12.3456 becomes "12.35".
         /// </summary>
@@ -213,25 +212,25 @@ namespace NationalInstruments.Skyline.TestMonitorClient.Steps
                 // Statuses other than the four handled here send nothing.
                 switch (comparisonStatus)
                 {
-                    case StatusType.Passed:
+                    case StatusType.PASSED:
                         if (email.Options.HasFlag(DelayedEmailOptions.SendOnPassed))
                         {
                             _notificationApi.Value.SendCompletionEmailAsync(new List<string> { email.Address }, email.AddressGroupId, email.TemplateId, email.NotificationStrategyId, fieldReplacements);
                         }
                         break;
-                    case StatusType.Terminated:
+                    case StatusType.TERMINATED:
                         if (email.Options.HasFlag(DelayedEmailOptions.SendOnTerminated))
                         {
                             _notificationApi.Value.SendCompletionEmailAsync(new List<string> { email.Address }, email.AddressGroupId, email.TemplateId, email.NotificationStrategyId, fieldReplacements);
                         }
                         break;
-                    case StatusType.Failed:
+                    case StatusType.FAILED:
                         if (email.Options.HasFlag(DelayedEmailOptions.SendOnFailed))
                         {
                             _notificationApi.Value.SendCompletionEmailAsync(new List<string> { email.Address }, email.AddressGroupId, email.TemplateId, email.NotificationStrategyId, fieldReplacements);
                         }
                         break;
-                    case StatusType.Errored:
+                    case StatusType.ERROR:
                         if (email.Options.HasFlag(DelayedEmailOptions.SendOnErrored))
                         {
                             _notificationApi.Value.SendCompletionEmailAsync(new List<string> { email.Address }, email.AddressGroupId, email.TemplateId, email.NotificationStrategyId, fieldReplacements);

@@ -1,11 +1,8 @@
 using NationalInstruments.TestStand.SeqEdit.Support;
-using NationalInstruments.TestStand.SeqEdit.NewStepDialog;
-using NationalInstruments.TestStand.GUIPlugins.EmbeddedGUI;
 
 namespace NationalInstruments.Skyline.TestMonitorClient.Steps
 {
 	using NationalInstruments.TestStand.Interop.API;
-	using NationalInstruments.TestStand.Interop.UI.Ax;
 
 	public partial class GetEmailTemplatesStepTypeSettingsPanel : StepTypeSettingsPanel
 	{

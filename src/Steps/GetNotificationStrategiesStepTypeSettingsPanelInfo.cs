@@ -1,4 +1,3 @@
-using NationalInstruments.TestStand.GUIPlugins.EmbeddedGUI;
 using NationalInstruments.TestStand.SeqEdit.Support;
 
 namespace NationalInstruments.Skyline.TestMonitorClient.Steps

@@ -1,12 +1,9 @@
 using NationalInstruments.TestStand.SeqEdit.Support;
-using NationalInstruments.TestStand.SeqEdit.NewStepDialog;
-using NationalInstruments.TestStand.GUIPlugins.EmbeddedGUI;
 using System;
 
 namespace NationalInstruments.Skyline.TestMonitorClient.Steps
 {
 	using NationalInstruments.TestStand.Interop.API;
-	using NationalInstruments.TestStand.Interop.UI.Ax;
 
 	public partial class UploadFileStepTypeSettingsPanel : StepTypeSettingsPanel
 	{
