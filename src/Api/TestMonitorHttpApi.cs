@@ -79,7 +79,8 @@ namespace NationalInstruments.Skyline.TestMonitorClient.Api
                     Operator = request.Operator,
                     SerialNumber = request.SerialNumber,
                     PartNumber = request.PartNumber,
-                    TotalTimeInSeconds = request.TotalTimeInSeconds,
+                    // An update that doesn't set the total time leaves it alone, as for StartedAt.
+                    TotalTimeInSeconds = (request.TotalTimeInSeconds == default(double)) ? (double?)null : request.TotalTimeInSeconds,
                     Keywords = request.Keywords,
                     Properties = request.Properties,
                     FileIds = request.FileIds,

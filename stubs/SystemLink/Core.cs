@@ -67,7 +67,7 @@ namespace NationalInstruments.SystemLink.Clients.Core
 
         public static readonly JsonSerializer Serializer = JsonSerializer.Create(new JsonSerializerSettings
         {
-            ContractResolver = new CamelCasePropertyNamesContractResolver(),
+            ContractResolver = new DefaultContractResolver { NamingStrategy = new CamelCaseNamingStrategy() },
             NullValueHandling = NullValueHandling.Ignore,
             Converters = { new StringEnumConverter() },
         });
