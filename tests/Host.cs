@@ -1,0 +1,127 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Http;
+using System.Net.Sockets;
+using NationalInstruments.Skyline.TestMonitorClient.Example;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace NationalInstruments.Skyline.TestMonitorClient.Tests
+{
+    /// <summary>
+    /// One server stand-in on a free loopback port for the whole test run, and a temporary folder
+    /// standing for C:\ProgramData that names it; runs go through the example host as TestStand's part.
+    /// </summary>
+    internal static class Host
+    {
+        public static readonly string Directory = AppDomain.CurrentDomain.BaseDirectory;
+        public static readonly string ProgramData = Path.Combine(Path.GetTempPath(), "tmc-tests-" + Guid.NewGuid().ToString("N"));
+        public static readonly string Skyline = Path.Combine(ProgramData, "National Instruments", "Skyline");
+        public static readonly string ServerUri;
+        private static readonly string ConfigurationFile = Path.Combine(Skyline, "HttpConfigurations", "http_master.json");
+        private static readonly string MinionIdFile = Path.Combine(ProgramData, "National Instruments", "salt", "conf", "minion_id");
+        private static readonly HttpClient Client = new HttpClient();
+
+        static Host()
+        {
+            var port = FreePort();
+            ServerUri = "http://localhost:" + port;
+            System.IO.Directory.CreateDirectory(Path.GetDirectoryName(ConfigurationFile));
+            System.IO.Directory.CreateDirectory(Path.GetDirectoryName(MinionIdFile));
+            File.WriteAllText(MinionIdFile, "tester-01");
+            Configure(ServerUri);
+            Environment.SetEnvironmentVariable("PROGRAMDATA", ProgramData);
+
+            var server = Process.Start(new ProcessStartInfo("mono", "SystemLinkServer.exe " + port + " sample-data.json")
+            {
+                WorkingDirectory = Directory,
+                UseShellExecute = false,
+                RedirectStandardOutput = true,
+            });
+            server.ReadLine();
+            AppDomain.CurrentDomain.ProcessExit += (s, e) => server.Kill();
+        }
+
+        public static JObject Get(string route)
+        {
+            return JObject.Parse(Client.GetStringAsync(ServerUri + route).Result);
+        }
+
+        public static void Post(string route, JObject body)
+        {
+            Client.PostAsync(ServerUri + route, new StringContent(body.ToString())).Result.EnsureSuccessStatusCode();
+        }
+
+        /// <summary>
+        /// The sample run of the example, with every option off unless given.
+        /// </summary>
+        public static JObject SampleRun(params string[] options)
+        {
+            var run = JObject.Parse(File.ReadAllText(Path.Combine(Directory, "sample-run.json")));
+            foreach (var option in (JObject)run["options"])
+            {
+                run["options"][option.Key] = Array.IndexOf(options, option.Key) >= 0;
+            }
+
+            run["steps"] = new JArray();
+            return run;
+        }
+
+        public static string Run(JObject run, StringWriter output = null)
+        {
+            return new TestStandHost(output ?? new StringWriter(), Directory).Run(run);
+        }
+
+        /// <summary>
+        /// Runs the action with the configuration naming a port where no server listens.
+        /// </summary>
+        public static void WithServerDown(Action action)
+        {
+            Configure("http://localhost:" + FreePort());
+            try
+            {
+                action();
+            }
+            finally
+            {
+                Configure(ServerUri);
+            }
+        }
+
+        public static void WithoutMinionId(Action action)
+        {
+            File.Delete(MinionIdFile);
+            try
+            {
+                action();
+            }
+            finally
+            {
+                File.WriteAllText(MinionIdFile, "tester-01");
+            }
+        }
+
+        private static void Configure(string uri)
+        {
+            File.WriteAllText(ConfigurationFile, new JObject { ["Uri"] = uri }.ToString());
+        }
+
+        private static int FreePort()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+    }
+
+    internal static class ProcessExtensions
+    {
+        public static string ReadLine(this Process process) => process.StandardOutput.ReadLine();
+    }
+}
