@@ -40,7 +40,11 @@ namespace NationalInstruments.Skyline.TestMonitorClient.Example
 
             var engineStarted = (DateTime)run["engineStarted"];
             var reporter = new Reporter(Time(engineStarted), Date(engineStarted), out var errorOccurred, out var errorCode, out var errorMessage);
-            Print("Reporter", errorOccurred, errorCode, errorMessage);
+            if (Failed("Reporter", reporter, errorOccurred, errorCode, errorMessage))
+            {
+                return null;
+            }
+
             reporter.MajorVersion = (ulong)run["testStandVersion"]["major"];
             reporter.MinorVersion = (ulong)run["testStandVersion"]["minor"];
 
@@ -48,7 +52,10 @@ namespace NationalInstruments.Skyline.TestMonitorClient.Example
             reporter.GetTestStandStatusLocalizationSettings((string)names["Done"], (string)names["Skipped"], (string)names["Passed"], (string)names["Failed"],
                 (string)names["Error"], (string)names["Running"], (string)names["Looping"], (string)names["Terminated"], (string)names["Waiting"]);
             reporter.CreateMessageService(out errorOccurred, out errorCode, out errorMessage);
-            Print("CreateMessageService", errorOccurred, errorCode, errorMessage);
+            if (Failed("CreateMessageService", reporter, errorOccurred, errorCode, errorMessage))
+            {
+                return null;
+            }
 
             reporter.InitializeForResult();
             var processModel = (string)run["processModel"];
@@ -75,12 +82,15 @@ namespace NationalInstruments.Skyline.TestMonitorClient.Example
             if (resumeResultId != null)
             {
                 reporter.ResumeExecution(resumeResultId, programFile, loginName, out errorOccurred, out errorCode, out errorMessage);
-                Print("ResumeExecution", errorOccurred, errorCode, errorMessage);
             }
             else
             {
                 reporter.BeginExecution(programFile, loginName, out errorOccurred, out errorCode, out errorMessage);
-                Print("BeginExecution", errorOccurred, errorCode, errorMessage);
+            }
+
+            if (Failed(resumeResultId != null ? "ResumeExecution" : "BeginExecution", reporter, errorOccurred, errorCode, errorMessage))
+            {
+                return null;
             }
 
             var resultId = reporter.GetCurrentResultId();
@@ -311,6 +321,20 @@ namespace NationalInstruments.Skyline.TestMonitorClient.Example
         private void Print(string call, bool errorOccurred, int errorCode, string errorMessage)
         {
             _output.WriteLine(call + ": " + (errorOccurred ? "error " + errorCode + ": " + errorMessage : "ok"));
+        }
+
+        /// <summary>
+        /// TestStand reports an error of the plug-in and ends the execution.
+        /// </summary>
+        private bool Failed(string call, Reporter reporter, bool errorOccurred, int errorCode, string errorMessage)
+        {
+            Print(call, errorOccurred, errorCode, errorMessage);
+            if (errorOccurred)
+            {
+                reporter.Dispose();
+            }
+
+            return errorOccurred;
         }
 
         private void PrintList(string type, PropertyObject list)

@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
@@ -51,9 +52,50 @@ namespace NationalInstruments.Skyline.TestMonitorClient.Tests
             return JObject.Parse(Client.GetStringAsync(ServerUri + route).Result);
         }
 
-        public static void Post(string route, JObject body)
+        public static JObject Result(string resultId) => Get("/nitestmonitor/v2/results/" + resultId);
+
+        public static JArray Steps(string resultId) => (JArray)Get("/nitestmonitor/v2/steps?resultId=" + resultId)["steps"];
+
+        /// <summary>
+        /// The files of the server that the result names.
+        /// </summary>
+        public static JToken[] FilesOf(string resultId)
         {
-            Client.PostAsync(ServerUri + route, new StringContent(body.ToString())).Result.EnsureSuccessStatusCode();
+            var fileIds = Result(resultId)["fileIds"].Values<string>().ToList();
+            return Get("/nifile/v1/service-groups/Default/files")["availableFiles"].Where(f => fileIds.Contains((string)f["id"])).ToArray();
+        }
+
+        /// <summary>
+        /// The e-mails sent to the address, once there are as many as expected (they are sent
+        /// without being waited for), or after five seconds.
+        /// </summary>
+        public static JToken[] Emails(string address, int expected)
+        {
+            JToken[] emails;
+            var stopwatch = Stopwatch.StartNew();
+            do
+            {
+                emails = Get("/ninotification/v1/sent-emails")["emails"].Where(e => e["to"].Values<string>().Contains(address)).ToArray();
+            }
+            while (emails.Length < expected && stopwatch.ElapsedMilliseconds < 5000);
+
+            return emails;
+        }
+
+        public static JObject Post(string route, JObject body)
+        {
+            var response = Client.PostAsync(ServerUri + route, new StringContent(body.ToString())).Result.EnsureSuccessStatusCode();
+            return JObject.Parse(response.Content.ReadAsStringAsync().Result);
+        }
+
+        public static JToken Tag(string path)
+        {
+            return Post("/nitag/v2/query-tags", new JObject { ["path"] = path })["tags"].Single();
+        }
+
+        public static string TagValue(string path)
+        {
+            return (string)Get("/nitag/v2/tags/" + path + "/values/current")["value"];
         }
 
         /// <summary>
@@ -81,7 +123,15 @@ namespace NationalInstruments.Skyline.TestMonitorClient.Tests
         /// </summary>
         public static void WithServerDown(Action action)
         {
-            Configure("http://localhost:" + FreePort());
+            WithConfiguration("http://localhost:" + FreePort(), action);
+        }
+
+        /// <summary>
+        /// Runs the action with the configuration naming the given server, or with none.
+        /// </summary>
+        public static void WithConfiguration(string uri, Action action)
+        {
+            Configure(uri);
             try
             {
                 action();
@@ -107,6 +157,12 @@ namespace NationalInstruments.Skyline.TestMonitorClient.Tests
 
         private static void Configure(string uri)
         {
+            if (uri == null)
+            {
+                File.Delete(ConfigurationFile);
+                return;
+            }
+
             File.WriteAllText(ConfigurationFile, new JObject { ["Uri"] = uri }.ToString());
         }
 
