@@ -1,6 +1,7 @@
 // The host's part, played here in place of TestStand: builds from a run file what the process model
 // and the step types pass to the plug-in, and calls the plug-in in the order they do.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using NationalInstruments.Skyline.TestMonitorClient;
@@ -30,19 +31,18 @@ namespace NationalInstruments.Skyline.TestMonitorClient.Example
         public SequenceContext Context { get; }
 
         /// <summary>
-        /// Runs one UUT as the process model does; answers the id of its result.
+        /// Runs the UUTs of a run file as the process model does: the run itself, or each entry of
+        /// its "uuts" laid over it. Answers the ids of their results.
         /// </summary>
-        public string Run(JObject run)
+        public List<string> Run(JObject run)
         {
-            var options = ToPropertyObject(run["options"]);
-            Context.SetPropertyObject("Parameters.ModelPlugin.PluginSpecific.Options", Insert, options);
-            GlobalPluginOptions.Instance.LoadPersistedOptionsFromTestStand(options);
-
+            var resultIds = new List<string>();
+            LoadOptions(run["options"]);
             var engineStarted = (DateTime)run["engineStarted"];
             var reporter = new Reporter(Time(engineStarted), Date(engineStarted), out var errorOccurred, out var errorCode, out var errorMessage);
             if (Failed("Reporter", reporter, errorOccurred, errorCode, errorMessage))
             {
-                return null;
+                return resultIds;
             }
 
             reporter.MajorVersion = (ulong)run["testStandVersion"]["major"];
@@ -54,9 +54,39 @@ namespace NationalInstruments.Skyline.TestMonitorClient.Example
             reporter.CreateMessageService(out errorOccurred, out errorCode, out errorMessage);
             if (Failed("CreateMessageService", reporter, errorOccurred, errorCode, errorMessage))
             {
-                return null;
+                return resultIds;
             }
 
+            foreach (JObject entry in run["uuts"] as JArray ?? new JArray(new JObject()))
+            {
+                var unit = (JObject)run.DeepClone();
+                unit.Merge(entry, new JsonMergeSettings { MergeArrayHandling = MergeArrayHandling.Replace });
+                if (entry["options"] != null)
+                {
+                    // Options changed in the options dialog between two UUTs.
+                    LoadOptions(unit["options"]);
+                }
+
+                if (!RunUut(reporter, unit, resultIds))
+                {
+                    return resultIds;
+                }
+            }
+
+            reporter.ProcessResultsFile();
+            reporter.Dispose();
+            return resultIds;
+        }
+
+        private void LoadOptions(JToken persistedOptions)
+        {
+            var options = ToPropertyObject(persistedOptions);
+            Context.SetPropertyObject("Parameters.ModelPlugin.PluginSpecific.Options", Insert, options);
+            GlobalPluginOptions.Instance.LoadPersistedOptionsFromTestStand(options);
+        }
+
+        private bool RunUut(Reporter reporter, JObject run, List<string> resultIds)
+        {
             reporter.InitializeForResult();
             var processModel = (string)run["processModel"];
             if (processModel == "Batch")
@@ -81,19 +111,23 @@ namespace NationalInstruments.Skyline.TestMonitorClient.Example
             var resumeResultId = (string)run["resumeResultId"];
             if (resumeResultId != null)
             {
-                reporter.ResumeExecution(resumeResultId, programFile, loginName, out errorOccurred, out errorCode, out errorMessage);
+                reporter.ResumeExecution(resumeResultId, programFile, loginName, out var errorOccurred, out var errorCode, out var errorMessage);
+                if (Failed("ResumeExecution", reporter, errorOccurred, errorCode, errorMessage))
+                {
+                    return false;
+                }
             }
             else
             {
-                reporter.BeginExecution(programFile, loginName, out errorOccurred, out errorCode, out errorMessage);
-            }
-
-            if (Failed(resumeResultId != null ? "ResumeExecution" : "BeginExecution", reporter, errorOccurred, errorCode, errorMessage))
-            {
-                return null;
+                reporter.BeginExecution(programFile, loginName, out var errorOccurred, out var errorCode, out var errorMessage);
+                if (Failed("BeginExecution", reporter, errorOccurred, errorCode, errorMessage))
+                {
+                    return false;
+                }
             }
 
             var resultId = reporter.GetCurrentResultId();
+            resultIds.Add(resultId);
             _output.WriteLine("Result id: " + (resultId ?? "<none>"));
 
             foreach (JArray delta in run["deltas"] ?? new JArray())
@@ -113,9 +147,7 @@ namespace NationalInstruments.Skyline.TestMonitorClient.Example
             reporter.FinalizeExecution(finalized);
 
             reporter.TrackReportPath(ReportPlugins((string)run["reportPath"], socket), RuntimeVariables(resultId), socket);
-            reporter.ProcessResultsFile();
-            reporter.Dispose();
-            return resultId;
+            return true;
         }
 
         /// <summary>

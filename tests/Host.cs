@@ -115,7 +115,7 @@ namespace NationalInstruments.Skyline.TestMonitorClient.Tests
 
         public static string Run(JObject run, StringWriter output = null)
         {
-            return new TestStandHost(output ?? new StringWriter(), Directory).Run(run);
+            return new TestStandHost(output ?? new StringWriter(), Directory).Run(run).LastOrDefault();
         }
 
         /// <summary>

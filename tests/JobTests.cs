@@ -47,15 +47,18 @@ namespace NationalInstruments.Skyline.TestMonitorClient.Tests
             Assert.Equal(storedId, Host.Tag("tester-01.TestMonitor.0.Status")["properties"]["nitmResultId"]);
         }
 
-        [Fact]
-        public void StoresAndForwardsWhenTheServerIsDown()
+        [Theory]
+        [InlineData("StoreAndForwardAlways")]
+        [InlineData("StoreAndForwardEnabled")]
+        public void StoresAndForwardsAlwaysOrWhenTheServerIsDown(string storeAndForward)
         {
             var output = new StringWriter();
             string resultId = null;
 
-            Host.WithServerDown(() => resultId = Host.Run(Host.SampleRun("ReportData", "StoreAndForwardEnabled", "UploadReportFile"), output));
+            Host.WithServerDown(() => resultId = Host.Run(Host.SampleRun("ReportData", storeAndForward, "UploadReportFile"), output));
 
             Assert.DoesNotContain("error", output.ToString());
+            Assert.StartsWith("offline-", resultId);
             var stored = Path.Combine(Host.Skyline, "Store", "results", resultId);
             Assert.Contains("\"serialNumber\":\"SN-0042\"", File.ReadAllText(Path.Combine(stored, "result.json")));
             Assert.Equal(4, File.ReadAllLines(Path.Combine(stored, "steps.jsonl")).Length);
