@@ -21,14 +21,14 @@ namespace NationalInstruments.Skyline.TestMonitorClient.Tests
             var resultId = Host.Run(Host.SampleRun("ReportData"));
 
             var result = Host.Result(resultId);
-            Assert.Equal("FAILED", result["status"]["statusType"]);
+            Assert.Equal("FAILED", (string)result["status"]["statusType"]);
             Assert.Equal(12.5, (double)result["totalTimeInSeconds"]);
-            Assert.Equal("23.5", result["properties"]["Temperature"]);
-            Assert.Equal("[\"A\",\"B\"]", result["properties"]["Lines"]);
+            Assert.Equal("23.5", (string)result["properties"]["Temperature"]);
+            Assert.Equal("[\"A\",\"B\"]", (string)result["properties"]["Lines"]);
             var steps = Host.Steps(resultId);
             Assert.Equal(new[] { "1", "2", "4", "3" }, steps.Select(s => (string)s["stepId"]));
-            Assert.Equal("FAILED", steps[2]["status"]["statusType"]);
-            Assert.Equal("Channel", steps[1]["inputs"][0]["name"]);
+            Assert.Equal("FAILED", (string)steps[2]["status"]["statusType"]);
+            Assert.Equal("Channel", (string)steps[1]["inputs"][0]["name"]);
             Assert.Equal(4.98, (double)steps[1]["outputs"][0]["value"]);
         }
 
@@ -43,8 +43,8 @@ namespace NationalInstruments.Skyline.TestMonitorClient.Tests
 
             Assert.Contains("resumed", Host.Result(storedId)["keywords"].Values<string>());
             var resumedStep = Host.Steps(storedId).Single(s => ((string)s["stepId"]).EndsWith("_2", StringComparison.Ordinal));
-            Assert.Equal("ai0", resumedStep["inputs"][0]["value"]);
-            Assert.Equal(storedId, Host.Tag("tester-01.TestMonitor.0.Status")["properties"]["nitmResultId"]);
+            Assert.Equal("ai0", (string)resumedStep["inputs"][0]["value"]);
+            Assert.Equal(storedId, (string)Host.Tag("tester-01.TestMonitor.0.Status")["properties"]["nitmResultId"]);
         }
 
         [Theory]
@@ -74,8 +74,8 @@ namespace NationalInstruments.Skyline.TestMonitorClient.Tests
             var resultId = Host.Run(Host.SampleRun("ReportData", "UploadReportFile", "StoreAndForwardEnabled"));
 
             var report = Host.FilesOf(resultId).Single();
-            Assert.Equal("sample-report.xml", report["properties"]["Name"]);
-            Assert.Equal("tester-01", report["properties"]["minionId"]);
+            Assert.Equal("sample-report.xml", (string)report["properties"]["Name"]);
+            Assert.Equal("tester-01", (string)report["properties"]["minionId"]);
         }
 
         [Fact]
@@ -95,21 +95,21 @@ namespace NationalInstruments.Skyline.TestMonitorClient.Tests
 
             Assert.Equal("FAILED", Host.TagValue("tester-01.TestMonitor.0.Status"));
             var tag = Host.Tag("tester-01.TestMonitor.0.Status");
-            Assert.Equal(resultId, tag["properties"]["nitmResultId"]);
-            Assert.Equal("Tester Socket Status", tag["properties"]["displayName"]);
+            Assert.Equal(resultId, (string)tag["properties"]["nitmResultId"]);
+            Assert.Equal("Tester Socket Status", (string)tag["properties"]["displayName"]);
         }
 
         [Fact]
-        public void EndsTheUtilizationEvenWithoutReportUpload()
+        public void EndsEachUutsUtilizationEvenWithoutReportUpload()
         {
             var run = Host.SampleRun("EnableAssetUtilizationTracking");
-            run["loginName"] = "utilization-tester";
+            run["uuts"] = JArray.Parse("[{'loginName':'first-uut-tester'},{'loginName':'second-uut-tester'}]");
 
             Host.Run(run);
 
-            var utilization = Host.Get("/niapm/v1/assets/utilizations")["utilizations"].Single(u => (string)u["userName"] == "utilization-tester");
-            Assert.Equal("tester-01", utilization["minionId"]);
-            Assert.Equal("PowerBoard.seq", utilization["taskName"]);
+            var utilization = Host.Get("/niapm/v1/assets/utilizations")["utilizations"].Single(u => (string)u["userName"] == "first-uut-tester");
+            Assert.Equal("tester-01", (string)utilization["minionId"]);
+            Assert.Equal("PowerBoard.seq", (string)utilization["taskName"]);
             Assert.NotNull(utilization["endTimestamp"]);
         }
 
@@ -137,7 +137,7 @@ namespace NationalInstruments.Skyline.TestMonitorClient.Tests
             var result = Host.Result(Host.Run(run));
 
             Assert.Contains("nightly", result["keywords"].Values<string>());
-            Assert.Equal("B", result["properties"]["Operator Shift"]);
+            Assert.Equal("B", (string)result["properties"]["Operator Shift"]);
         }
 
         [Fact]
@@ -150,8 +150,8 @@ namespace NationalInstruments.Skyline.TestMonitorClient.Tests
 
             Assert.Contains("scope-capture-3", Host.Result(resultId)["fileIds"].Values<string>());
             var certificate = Host.FilesOf(resultId).Single();
-            Assert.Equal("fixture-certificate.txt", certificate["properties"]["Name"]);
-            Assert.Equal("tester-01", certificate["properties"]["minionId"]);
+            Assert.Equal("fixture-certificate.txt", (string)certificate["properties"]["Name"]);
+            Assert.Equal("tester-01", (string)certificate["properties"]["minionId"]);
         }
 
         [Fact]
@@ -164,11 +164,11 @@ namespace NationalInstruments.Skyline.TestMonitorClient.Tests
 
             var emails = Host.Emails("now-and-failed@example.com", 2);
             Assert.Equal(2, emails.Length);
-            Assert.All(emails, e => Assert.Equal(resultId, e["fields"]["id"]));
+            Assert.All(emails, e => Assert.Equal(resultId, (string)e["fields"]["id"]));
             Assert.Contains(emails, e => (string)e["subject"] == "PowerBoard.seq on " + Environment.MachineName + ": FAILED");
             Assert.Contains("line1@example.com", emails[0]["to"].Values<string>());
             var startedAt = new DateTime(2026, 12, 13, 8, 0, 5).ToUniversalTime().ToString("MMMM dd, yyyy hh:mm:ss tt") + " UTC";
-            Assert.Equal(startedAt, emails[0]["fields"]["startedAt"]);
+            Assert.Equal(startedAt, (string)emails[0]["fields"]["startedAt"]);
         }
 
         [Fact]

@@ -26,14 +26,14 @@ namespace NationalInstruments.Skyline.TestMonitorClient.Tests
 
             var resultId = Host.Run(run);
 
-            Assert.Equal("TERMINATED", Host.Result(resultId)["status"]["statusType"]);
+            Assert.Equal("TERMINATED", (string)Host.Result(resultId)["status"]["statusType"]);
             var steps = Host.Steps(resultId);
             var waiting = steps.Single(s => (string)s["stepId"] == "6");
-            Assert.Equal("TERMINATED", waiting["status"]["statusType"]);
-            Assert.Equal("Abgebrochen", waiting["status"]["statusName"]);
-            Assert.Equal("Abgebrochen", waiting["parameters"][0]["status"]);
-            Assert.Equal("TERMINATED", steps.Single(s => (string)s["stepId"] == "1")["status"]["statusType"]);
-            Assert.Equal("DONE", steps.Single(s => (string)s["stepId"] == "7")["status"]["statusType"]);
+            Assert.Equal("TERMINATED", (string)waiting["status"]["statusType"]);
+            Assert.Equal("Abgebrochen", (string)waiting["status"]["statusName"]);
+            Assert.Equal("Abgebrochen", (string)waiting["parameters"][0]["status"]);
+            Assert.Equal("TERMINATED", (string)steps.Single(s => (string)s["stepId"] == "1")["status"]["statusType"]);
+            Assert.Equal("DONE", (string)steps.Single(s => (string)s["stepId"] == "7")["status"]["statusType"]);
         }
 
         [Fact]
@@ -57,8 +57,8 @@ namespace NationalInstruments.Skyline.TestMonitorClient.Tests
 
             var properties = Host.Result(Host.Run(run))["properties"];
 
-            Assert.Equal("batch-7", properties["nitmBatchId"]);
-            Assert.Equal("B-1", properties["nitmBatchSerialNumber"]);
+            Assert.Equal("batch-7", (string)properties["nitmBatchId"]);
+            Assert.Equal("B-1", (string)properties["nitmBatchSerialNumber"]);
         }
 
         [Fact]
@@ -147,7 +147,10 @@ namespace NationalInstruments.Skyline.TestMonitorClient.Tests
         [Fact]
         public void AssetReportAloneIsAwaitedAndAttached()
         {
-            var resultId = Host.Run(Host.SampleRun("ReportData", "UploadReportFile", "UploadAssetReports"));
+            var run = Host.SampleRun("ReportData", "UploadReportFile", "UploadAssetReports");
+            run["testStandVersion"]["major"] = 20;
+
+            var resultId = Host.Run(run);
 
             Assert.Contains(Host.FilesOf(resultId), f => (string)f["properties"]["Name"] == "AssetReport-tester-01.csv");
         }
