@@ -5,6 +5,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
+using System.Threading;
 using NationalInstruments.Skyline.TestMonitorClient.Example;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -43,7 +44,11 @@ namespace NationalInstruments.Skyline.TestMonitorClient.Tests
                 UseShellExecute = false,
                 RedirectStandardOutput = true,
             });
-            server.ReadLine();
+            // The server's log is read as it comes, so that it never waits on a full pipe.
+            var listening = new ManualResetEventSlim();
+            server.OutputDataReceived += (s, e) => listening.Set();
+            server.BeginOutputReadLine();
+            listening.Wait();
             AppDomain.CurrentDomain.ProcessExit += (s, e) => server.Kill();
         }
 
@@ -174,10 +179,5 @@ namespace NationalInstruments.Skyline.TestMonitorClient.Tests
             listener.Stop();
             return port;
         }
-    }
-
-    internal static class ProcessExtensions
-    {
-        public static string ReadLine(this Process process) => process.StandardOutput.ReadLine();
     }
 }
