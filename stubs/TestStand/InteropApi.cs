@@ -33,12 +33,12 @@ namespace NationalInstruments.TestStand.Interop.API
 
     public class EvaluationTypes
     {
-        public EvaluationTypes(int mask)
+        internal EvaluationTypes(int mask)
         {
             Mask = mask;
         }
 
-        public int Mask { get; }
+        internal int Mask { get; }
     }
 
     public class PropertyObjectType
@@ -66,7 +66,7 @@ namespace NationalInstruments.TestStand.Interop.API
         private readonly List<PropertyObject> _elements = new List<PropertyObject>();
         private object _value;
 
-        public PropertyObject(PropertyValueTypes valueType, bool asArray = false)
+        internal PropertyObject(PropertyValueTypes valueType, bool asArray = false)
         {
             ValueType = asArray ? PropertyValueTypes.PropValType_Array : valueType;
             ElementType = valueType;
