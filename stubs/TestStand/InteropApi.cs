@@ -126,6 +126,7 @@ namespace NationalInstruments.TestStand.Interop.API
         /// </summary>
         public void SetPropertyObjectByOffset(int arrayOffset, int options, PropertyObject newValue)
         {
+            // Only an array has elements: anything else throws here.
             GetNumElements();
             while (_elements.Count <= arrayOffset)
             {
@@ -140,7 +141,7 @@ namespace NationalInstruments.TestStand.Interop.API
             _elements[arrayOffset] = newValue;
         }
 
-        public PropertyObject GetPropertyObject(string lookupString, int options) => Find(lookupString, options);
+        public PropertyObject GetPropertyObject(string lookupString, int options) => Find(lookupString);
 
         /// <summary>
         /// Places the object at the path, replacing what was there.
@@ -164,17 +165,17 @@ namespace NationalInstruments.TestStand.Interop.API
             }
         }
 
-        public int GetNumSubProperties(string lookupString) => Find(lookupString, 0)._subProperties.Count;
+        public int GetNumSubProperties(string lookupString) => Find(lookupString)._subProperties.Count;
 
         public string GetNthSubPropertyName(string lookupString, int index, int options) => GetNthSubProperty(lookupString, index, options).Name;
 
-        public PropertyObject GetNthSubProperty(string lookupString, int index, int options) => Find(lookupString, options)._subProperties[index];
+        public PropertyObject GetNthSubProperty(string lookupString, int index, int options) => Find(lookupString)._subProperties[index];
 
         public bool Exists(string lookupString, int options) => TryFind(lookupString) != null;
 
         public string GetFormattedValue(string lookupString, int options, string formatString, bool useValueFormatIfDefined, string separator)
         {
-            var property = Find(lookupString, options);
+            var property = Find(lookupString);
             switch (property._value)
             {
                 case double number:
@@ -190,7 +191,7 @@ namespace NationalInstruments.TestStand.Interop.API
 
         private object Read(string lookupString, PropertyValueTypes type)
         {
-            var property = Find(lookupString, 0);
+            var property = Find(lookupString);
             if (property.ValueType != type || property._value == null)
             {
                 throw new COMException("'" + lookupString + "' is not of type " + type + ".", TypeMismatchError);
@@ -218,7 +219,7 @@ namespace NationalInstruments.TestStand.Interop.API
             property._value = value;
         }
 
-        private PropertyObject Find(string lookupString, int options)
+        private PropertyObject Find(string lookupString)
         {
             return TryFind(lookupString) ?? throw Unknown(lookupString);
         }
