@@ -96,9 +96,9 @@ namespace NationalInstruments.Skyline.TestMonitorClient
         {
             get
             {
-                // Delayed upload is enabled only on TestStand 19.0 while offline. Any other 19.x
-                // version, or an online 19.0, returns false.
-                return MajorVersion.Equals(TestStand2019MajorVersion) && MinorVersion.Equals(TestStandPreServicePackMinorVersion) ? IsOffline : false;
+                // On pre-service pack TestStand 2019 delayed upload is enabled only while offline;
+                // any other version returns true.
+                return MajorVersion.Equals(TestStand2019MajorVersion) && MinorVersion.Equals(TestStandPreServicePackMinorVersion) ? IsOffline : true;
             }
         }
 
@@ -307,21 +307,21 @@ namespace NationalInstruments.Skyline.TestMonitorClient
             _resultId = resultId;
             _overallCreatedResultIds.Add(resultId);
 
-            if (GlobalPluginOptions.Instance.DataReportingFeatureEnabled)
-            {
-                TestMonitor.UpdateTestResult(new ResultUpdateRequest()
-                {
-                    Id = _resultId,
-                    Keywords = new List<string>() { "resumed" },
-                });
-            }
-
             _resumed = true;
 
             try
             {
                 _socketStatusManager = new SocketStatusManager(_resultId, _result, _systemName, StatusType.RUNNING, IsOffline);
                 ReporterRegistry.Instance.RegisterReporter(this);
+
+                if (GlobalPluginOptions.Instance.DataReportingFeatureEnabled)
+                {
+                    TestMonitor.UpdateTestResult(new ResultUpdateRequest()
+                    {
+                        Id = _resultId,
+                        Keywords = new List<string>() { "resumed" },
+                    });
+                }
             }
             catch (ApiException e)
             {
@@ -552,9 +552,8 @@ namespace NationalInstruments.Skyline.TestMonitorClient
             {
                 try
                 {
-                    // Task.Wait wraps failures in AggregateException, which these ApiException
-                    // handlers do not catch.
-                    systemReportResponse?.Wait();
+                    // GetResult throws the task's own exception, not an AggregateException.
+                    systemReportResponse?.GetAwaiter().GetResult();
                 }
                 catch (ApiException apiException)
                 {
@@ -563,7 +562,7 @@ namespace NationalInstruments.Skyline.TestMonitorClient
 
                 try
                 {
-                    assetReportResponse?.Wait();
+                    assetReportResponse?.GetAwaiter().GetResult();
                 }
                 catch (ApiException apiException)
                 {

@@ -55,7 +55,8 @@ namespace NationalInstruments.Skyline.TestMonitorClient
 
         internal void UnregisterReporter(Reporter reporter)
         {
-            if (_registry.ContainsKey(reporter.Socket))
+            // A reporter that a newer one replaced on its socket leaves the newer one registered.
+            if (_registry.TryGetValue(reporter.Socket, out Reporter registered) && registered == reporter)
             {
                 // Handlers run before removal, so they can still look up the leaving reporter.
                 OnRegistrationChanged?.Invoke(reporter.Socket);

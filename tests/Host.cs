@@ -124,6 +124,28 @@ namespace NationalInstruments.Skyline.TestMonitorClient.Tests
         }
 
         /// <summary>
+        /// Runs the run file in an example process of its own, as the README's start does, so that
+        /// the plug-in's singletons begin anew; answers what it printed and how it exited.
+        /// </summary>
+        public static (string Output, int ExitCode) RunExample(JObject run)
+        {
+            var runFile = Path.Combine(Directory, "run-" + Guid.NewGuid().ToString("N") + ".json");
+            File.WriteAllText(runFile, run.ToString());
+            using (var example = Process.Start(new ProcessStartInfo("mono", "Example.exe run \"" + runFile + "\"")
+            {
+                WorkingDirectory = Directory,
+                UseShellExecute = false,
+                RedirectStandardOutput = true,
+            }))
+            {
+                var output = example.StandardOutput.ReadToEnd();
+                example.WaitForExit();
+                File.Delete(runFile);
+                return (output, example.ExitCode);
+            }
+        }
+
+        /// <summary>
         /// Runs the action with the configuration naming a port where no server listens.
         /// </summary>
         public static void WithServerDown(Action action)

@@ -68,10 +68,15 @@ namespace NationalInstruments.Skyline.TestMonitorClient.Tests
                 file => File.ReadAllText(Path.Combine(file, "metadata.json")).Contains("sample-report.xml") && File.Exists(Path.Combine(file, "ready-to-post")));
         }
 
-        [Fact]
-        public void UploadsTheReportOnBehalfOfTheSystemWithStoreAndForwardOn()
+        [Theory]
+        [InlineData(17, 0)]
+        [InlineData(19, 1)]
+        public void UploadsTheReportOnBehalfOfTheSystemWithStoreAndForwardOn(int major, int minor)
         {
-            var resultId = Host.Run(Host.SampleRun("ReportData", "UploadReportFile", "StoreAndForwardEnabled"));
+            var run = Host.SampleRun("ReportData", "UploadReportFile", "StoreAndForwardEnabled");
+            run["testStandVersion"] = new JObject { ["major"] = major, ["minor"] = minor };
+
+            var resultId = Host.Run(run);
 
             var report = Host.FilesOf(resultId).Single();
             Assert.Equal("sample-report.xml", (string)report["properties"]["Name"]);
@@ -126,6 +131,12 @@ namespace NationalInstruments.Skyline.TestMonitorClient.Tests
             });
 
             Assert.Contains("BeginExecution: error -8002: Not connected to the SystemLink server " + serverUri, output.ToString());
+
+            var resume = Host.SampleRun("ReportData");
+            resume["resumeResultId"] = "stored-result";
+            Host.WithServerDown(() => Host.Run(resume, output));
+
+            Assert.Contains("ResumeExecution: error -8002: Not connected to the SystemLink server", output.ToString());
         }
 
         [Fact]

@@ -10,7 +10,7 @@ namespace NationalInstruments.Skyline.TestMonitorClient.Tests
 {
     /// <summary>
     /// The rules the Reporter's runs rest on: statuses, file ids, batches, step data, e-mails,
-    /// stale socket tags, errors and reports.
+    /// sockets taken over by a newer reporter, stale socket tags, errors and reports.
     /// </summary>
     public class ReporterRuleTests
     {
@@ -86,6 +86,48 @@ namespace NationalInstruments.Skyline.TestMonitorClient.Tests
             var email = Host.Emails("on-passed@example.com", 1).Single();
 
             Assert.EndsWith(": PASSED", (string)email["subject"]);
+        }
+
+        [Fact]
+        public void EmailToAServerThatCannotBeReachedDoesNotEndTheRun()
+        {
+            var run = Host.SampleRun("ReportData", "StoreAndForwardEnabled");
+            run["steps"] = JArray.Parse("[{'type':'SendEmail','address':'unreachable@example.com','sendImmediately':true,'sendOnFailed':true}]");
+            (string Output, int ExitCode) example = default;
+
+            Host.WithServerDown(() => example = Host.RunExample(run));
+
+            Assert.Contains("SendEmail: done", example.Output);
+            Assert.Equal(0, example.ExitCode);
+        }
+
+        [Fact]
+        public void ReporterLeavingASocketTakenOverByANewerOneKeepsTheNewerRegistered()
+        {
+            var host = new TestStandHost(new StringWriter(), Host.Directory);
+            var run = Host.SampleRun("ReportData");
+            GlobalPluginOptions.Instance.LoadPersistedOptionsFromTestStand(host.ToPropertyObject(run["options"]));
+            var time = host.ToPropertyObject(JObject.Parse("{'Hours':8,'Minutes':0,'Seconds':5,'Milliseconds':0}"));
+            var date = host.ToPropertyObject(JObject.Parse("{'Year':2026,'Month':12,'MonthDay':13}"));
+            Reporter Begin()
+            {
+                var reporter = new Reporter(time, date, out _, out _, out _);
+                reporter.GetTestStandStatusLocalizationSettings("Done", "Skipped", "Passed", "Failed", "Error", "Running", "Looping", "Terminated", "Waiting");
+                reporter.CreateMessageService(out _, out _, out _);
+                reporter.InitializeForResult();
+                reporter.ParseResultData(time, date, host.ToPropertyObject(run["uut"]), "PowerBoard.seq", "operator1", "Sequential", 1);
+                reporter.BeginExecution("PowerBoard.seq", "operator1", out _, out _, out _);
+                return reporter;
+            }
+
+            var older = Begin();
+            using (var newer = Begin())
+            {
+                older.Dispose();
+                host.RunStep(JObject.Parse("{'type':'SendEmail','address':'taken-over@example.com','sendImmediately':true}"), 0);
+
+                Assert.Equal(newer.GetCurrentResultId(), (string)Host.Emails("taken-over@example.com", 1).Single()["fields"]["id"]);
+            }
         }
 
         [Fact]

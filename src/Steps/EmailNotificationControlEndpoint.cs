@@ -3,6 +3,7 @@ using NationalInstruments.Skyline.TestMonitorClient.Api;
 using NationalInstruments.Skyline.TestMonitorClient.Extensions;
 using NationalInstruments.TestStand.Interop.API;
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net.Http;
@@ -21,12 +22,12 @@ namespace NationalInstruments.Skyline.TestMonitorClient.Steps
         /// </summary>
         private const string TotalTimeFormat = "0.00";
         private const string SequenceStartedTemplateName = "TestStand Sequence Started Email Template";
-        private Dictionary<int, List<Email>> _delayedEmailRegistry;
+        private ConcurrentDictionary<int, List<Email>> _delayedEmailRegistry;
         private Lazy<INotificationSender> _notificationApi;
 
         public EmailNotificationControlEndpoint()
         {
-            _delayedEmailRegistry = new Dictionary<int, List<Email>>();
+            _delayedEmailRegistry = new ConcurrentDictionary<int, List<Email>>();
             // The sender is created on first use, with thread-safe initialization, so constructing
             // the endpoint needs no server connection.
             _notificationApi = new Lazy<INotificationSender>(() => new NotificationHttpApi(), true);
@@ -175,9 +176,8 @@ namespace NationalInstruments.Skyline.TestMonitorClient.Steps
         /// </summary>
         public void SendDelayedEmails(int socket, StatusType comparisonStatus)
         {
-            if (_delayedEmailRegistry.ContainsKey(socket))
+            if (_delayedEmailRegistry.TryGetValue(socket, out var emails))
             {
-                var emails = _delayedEmailRegistry[socket];
                 if (emails != null)
                 {
                     foreach (var email in emails)
@@ -188,7 +188,7 @@ namespace NationalInstruments.Skyline.TestMonitorClient.Steps
 
                 // Removed even when the list is null, so the socket starts the next run with an
                 // empty queue.
-                _delayedEmailRegistry.Remove(socket);
+                _delayedEmailRegistry.TryRemove(socket, out _);
             }
         }
 
@@ -199,16 +199,16 @@ namespace NationalInstruments.Skyline.TestMonitorClient.Steps
             // queued, so the email reflects the final result.
             var reporter = ReporterRegistry.Instance.GetSocketReporter(socket);
             if (reporter == null) { return; }
-            // Missing template ids are resolved lazily here, and the resolved id is written back
-            // onto the queued email.
-            if (string.IsNullOrEmpty(email.TemplateId))
-            {
-                email.TemplateId = GetTemplateIdByName(_notificationApi.Value, SequenceStartedTemplateName);
-            }
-            var fieldReplacements = BuildFieldReplacements(reporter.GetCurrentResultData(), reporter.GetCurrentResultId(), _notificationApi.Value.ServerUri.GetLeftPart(UriPartial.Authority));
-
             try
             {
+                // Missing template ids are resolved lazily here, and the resolved id is written
+                // back onto the queued email.
+                if (string.IsNullOrEmpty(email.TemplateId))
+                {
+                    email.TemplateId = GetTemplateIdByName(_notificationApi.Value, SequenceStartedTemplateName);
+                }
+                var fieldReplacements = BuildFieldReplacements(reporter.GetCurrentResultData(), reporter.GetCurrentResultId(), _notificationApi.Value.ServerUri.GetLeftPart(UriPartial.Authority));
+
                 // Statuses other than the four handled here send nothing.
                 switch (comparisonStatus)
                 {
@@ -248,19 +248,14 @@ namespace NationalInstruments.Skyline.TestMonitorClient.Steps
         /// </summary>
         private void OnReporterRegistrationChanged(int socket)
         {
-            _delayedEmailRegistry.Remove(socket);
+            _delayedEmailRegistry.TryRemove(socket, out _);
         }
 
         private void RegisterForDelayedEmail(int socket, string resultId, ResultCreateRequest result, string address, string templateId, string addressGroupId, string notificationStrategyId, DelayedEmailOptions delayedEmailOptions)
         {
             // Multiple queued emails per socket are kept in call order and all evaluated at the
             // end of the run.
-            if (!_delayedEmailRegistry.ContainsKey(socket))
-            {
-                _delayedEmailRegistry[socket] = new List<Email>();
-            }
-
-            _delayedEmailRegistry[socket].Add(new Email
+            _delayedEmailRegistry.GetOrAdd(socket, key => new List<Email>()).Add(new Email
             {
                 ResultId = resultId,
                 Result = result,
@@ -308,9 +303,10 @@ namespace NationalInstruments.Skyline.TestMonitorClient.Steps
         /// </summary>
         private string GetTemplateIdByName(INotificationSender notificationSender, string name)
         {
-            // Runs the async call on the thread pool before blocking on Result, so the wait does
-            // not depend on the caller's synchronization context.
-            return Task.Run(() => notificationSender.GetTemplatesAsync()).Result
+            // Runs the async call on the thread pool before blocking on GetResult, so the wait
+            // does not depend on the caller's synchronization context and a failure keeps its own
+            // exception type.
+            return Task.Run(() => notificationSender.GetTemplatesAsync()).GetAwaiter().GetResult()
                         ?.Where(t => string.Equals(t.DisplayName, name, StringComparison.Ordinal))
                         ?.FirstOrDefault()?.Id;
         }

@@ -60,15 +60,19 @@ namespace NationalInstruments.Skyline.TestMonitorClient.Steps
         protected override void RefreshContents(RefreshReasons refreshReason)
         {
             // The edit context may not be a PropertyObject, in which case the cast yields null and
-            // the expression boxes get a null context.
+            // the controls get a null context.
             PropertyObject pEditContext = SelectedSteps.EditManager.EditContext as PropertyObject;
 
-            // Only the expression boxes take a context; the check boxes rely on their property
-            // specifiers alone.
+            // Every bound control, the check boxes too, reads and writes the step its context names.
             recipientExpressionTextBox.Context = pEditContext;
             templateIdExpressionTextBox.Context = pEditContext;
             addressGroupIdExpressionTextBox.Context = pEditContext;
             notificationStrategyIdExpressionTextBox.Context = pEditContext;
+            sendImmediatelyCheckBox.Context = pEditContext;
+            sendOnPassedCheckBox.Context = pEditContext;
+            sendOnTerminatedCheckBox.Context = pEditContext;
+            sendOnFailedCheckBox.Context = pEditContext;
+            sendOnErroredCheckBox.Context = pEditContext;
 
             // Refresh the controls so that they show the correct values from the model
             recipientExpressionTextBox.RefreshControlValue();

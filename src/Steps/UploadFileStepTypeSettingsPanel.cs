@@ -51,6 +51,8 @@ namespace NationalInstruments.Skyline.TestMonitorClient.Steps
 
 			filePathExpressionTextBox.Context = propertyObject;
 			fileIdExpressionTextBox.Context = propertyObject;
+			uploadByPathRadioButton.Context = propertyObject;
+			attachByIdRadioButton.Context = propertyObject;
 
 			filePathExpressionTextBox.RefreshControlValue();
 			fileIdExpressionTextBox.RefreshControlValue();

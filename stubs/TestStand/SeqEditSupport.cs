@@ -1,5 +1,6 @@
 // Stand-in for TestStand's sequence editor support controls (WinForms): the step settings panels
-// and the editing controls that show a step property and write what the user enters back to it.
+// and the editing controls that show a property of the step their Context names and write what
+// the user enters back to it.
 using System;
 using System.ComponentModel;
 using System.Windows.Forms;
@@ -70,22 +71,6 @@ namespace NationalInstruments.TestStand.SeqEdit.Support
         }
     }
 
-    /// <summary>
-    /// Finds the step a control edits: its own Context, or else the step of the panel it sits on.
-    /// </summary>
-    internal static class EditedStep
-    {
-        public static PropertyObject Find(Control control, PropertyObject context)
-        {
-            for (var parent = control.Parent; context == null && parent != null; parent = parent.Parent)
-            {
-                context = (parent as StepTypeSettingsPanel)?.SelectedSteps.EditManager.EditContext as PropertyObject;
-            }
-
-            return context;
-        }
-    }
-
     public class TSLabel : Label
     {
     }
@@ -103,7 +88,7 @@ namespace NationalInstruments.TestStand.SeqEdit.Support
         public void RefreshControlValue()
         {
             _refreshing = true;
-            Checked = EditedStep.Find(this, Context).GetValBoolean(PropertySpecifier, 0);
+            Checked = Context.GetValBoolean(PropertySpecifier, 0);
             _refreshing = false;
         }
 
@@ -111,7 +96,7 @@ namespace NationalInstruments.TestStand.SeqEdit.Support
         {
             if (!_refreshing && PropertySpecifier != null)
             {
-                EditedStep.Find(this, Context).SetValBoolean(PropertySpecifier, 0, Checked);
+                Context.SetValBoolean(PropertySpecifier, 0, Checked);
             }
 
             base.OnCheckedChanged(e);
@@ -135,7 +120,7 @@ namespace NationalInstruments.TestStand.SeqEdit.Support
         public void RefreshControlValue()
         {
             _refreshing = true;
-            Checked = EditedStep.Find(this, Context).GetValBoolean(PropertySpecifier, 0) != NegateValue;
+            Checked = Context.GetValBoolean(PropertySpecifier, 0) != NegateValue;
             _refreshing = false;
         }
 
@@ -143,7 +128,7 @@ namespace NationalInstruments.TestStand.SeqEdit.Support
         {
             if (!_refreshing && Checked && PropertySpecifier != null)
             {
-                EditedStep.Find(this, Context).SetValBoolean(PropertySpecifier, 0, !NegateValue);
+                Context.SetValBoolean(PropertySpecifier, 0, !NegateValue);
             }
 
             base.OnCheckedChanged(e);
@@ -178,7 +163,7 @@ namespace NationalInstruments.TestStand.SeqEdit.Support
         public void RefreshControlValue()
         {
             _refreshing = true;
-            Text = EditedStep.Find(this, Context).GetValString(PropertySpecifier, 0);
+            Text = Context.GetValString(PropertySpecifier, 0);
             _refreshing = false;
         }
 
@@ -186,7 +171,7 @@ namespace NationalInstruments.TestStand.SeqEdit.Support
         {
             if (!_refreshing && PropertySpecifier != null)
             {
-                EditedStep.Find(this, Context).SetValString(PropertySpecifier, 0, Text);
+                Context.SetValString(PropertySpecifier, 0, Text);
             }
 
             base.OnTextChanged(e);
