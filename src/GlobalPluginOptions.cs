@@ -76,19 +76,19 @@ namespace NationalInstruments.Skyline.TestMonitorClient
         /// </summary>
         public void LoadPersistedOptionsFromTestStand(PropertyObject persistedOptions)
         {
-            DataReportingFeatureEnabled = persistedOptions.GetValBoolean("ReportData", PropertyOptions.PropOption_NoOptions);
-            SystemStatusTagsFeatureEnabled = persistedOptions.GetValBoolean("SetSystemStatusTags", PropertyOptions.PropOption_NoOptions);
+            DataReportingFeatureEnabled = persistedOptions.GetValBoolean(TestMonitorClientConstants.ReportDataOptionPath, PropertyOptions.PropOption_NoOptions);
+            SystemStatusTagsFeatureEnabled = persistedOptions.GetValBoolean(TestMonitorClientConstants.SystemStatusTagOptionPath, PropertyOptions.PropOption_NoOptions);
             // A new object replaces the old one, so holders of the previous ReportUploadOptions
             // keep stale values.
             ReportUploadOptions = new ReportUploadOptionConfiguration()
             {
-                Enabled = persistedOptions.GetValBoolean("UploadReportFile", PropertyOptions.PropOption_NoOptions),
-                SystemSoftwareReports = persistedOptions.GetValBoolean("UploadSystemSoftwareReports", PropertyOptions.PropOption_NoOptions),
-                AssetReports = persistedOptions.GetValBoolean("UploadAssetReports", PropertyOptions.PropOption_NoOptions)
+                Enabled = persistedOptions.GetValBoolean(TestMonitorClientConstants.UploadReportFileOptionPath, PropertyOptions.PropOption_NoOptions),
+                SystemSoftwareReports = persistedOptions.GetValBoolean(TestMonitorClientConstants.UploadSystemSoftwareReportsOptionPath, PropertyOptions.PropOption_NoOptions),
+                AssetReports = persistedOptions.GetValBoolean(TestMonitorClientConstants.UploadAssetReportsOptionPath, PropertyOptions.PropOption_NoOptions)
             };
-            StoreAndForwardAlways = persistedOptions.GetValBoolean("StoreAndForwardAlways", PropertyOptions.PropOption_NoOptions);
-            StoreAndForwardWhenDisconnectedFromServer = persistedOptions.GetValBoolean("StoreAndForwardEnabled", PropertyOptions.PropOption_NoOptions);
-            AssetUtilizationTrackingEnabled = persistedOptions.GetValBoolean("EnableAssetUtilizationTracking", PropertyOptions.PropOption_NoOptions);
+            StoreAndForwardAlways = persistedOptions.GetValBoolean(TestMonitorClientConstants.StoreAndForwardAlwaysPath, PropertyOptions.PropOption_NoOptions);
+            StoreAndForwardWhenDisconnectedFromServer = persistedOptions.GetValBoolean(TestMonitorClientConstants.StoreAndForwardWhenDisconnectedFromServerPath, PropertyOptions.PropOption_NoOptions);
+            AssetUtilizationTrackingEnabled = persistedOptions.GetValBoolean(TestMonitorClientConstants.EnableAssetUtilizationTrackingOptionsPath, PropertyOptions.PropOption_NoOptions);
         }
 
         /// <summary>
@@ -97,21 +97,21 @@ namespace NationalInstruments.Skyline.TestMonitorClient
         internal void PersistOptionsIntoTestStand(SequenceContext sequenceContext)
         {
             var persistedOptions = sequenceContext.AsPropertyObject();
-            PersistSingleBooleanOption("ReportData", Instance.DataReportingFeatureEnabled, persistedOptions);
-            PersistSingleBooleanOption("SetSystemStatusTags", Instance.SystemStatusTagsFeatureEnabled, persistedOptions);
-            PersistSingleBooleanOption("UploadReportFile", Instance.ReportUploadOptions.Enabled, persistedOptions);
-            PersistSingleBooleanOption("UploadSystemSoftwareReports", Instance.ReportUploadOptions.SystemSoftwareReports, persistedOptions);
-            PersistSingleBooleanOption("UploadAssetReports", Instance.ReportUploadOptions.AssetReports, persistedOptions);
-            PersistSingleBooleanOption("StoreAndForwardAlways", Instance.StoreAndForwardAlways, persistedOptions);
-            PersistSingleBooleanOption("StoreAndForwardEnabled", Instance.StoreAndForwardWhenDisconnectedFromServer, persistedOptions);
-            PersistSingleBooleanOption("EnableAssetUtilizationTracking", Instance.AssetUtilizationTrackingEnabled, persistedOptions);
+            PersistSingleBooleanOption(TestMonitorClientConstants.ReportDataOptionPath, Instance.DataReportingFeatureEnabled, persistedOptions);
+            PersistSingleBooleanOption(TestMonitorClientConstants.SystemStatusTagOptionPath, Instance.SystemStatusTagsFeatureEnabled, persistedOptions);
+            PersistSingleBooleanOption(TestMonitorClientConstants.UploadReportFileOptionPath, Instance.ReportUploadOptions.Enabled, persistedOptions);
+            PersistSingleBooleanOption(TestMonitorClientConstants.UploadSystemSoftwareReportsOptionPath, Instance.ReportUploadOptions.SystemSoftwareReports, persistedOptions);
+            PersistSingleBooleanOption(TestMonitorClientConstants.UploadAssetReportsOptionPath, Instance.ReportUploadOptions.AssetReports, persistedOptions);
+            PersistSingleBooleanOption(TestMonitorClientConstants.StoreAndForwardAlwaysPath, Instance.StoreAndForwardAlways, persistedOptions);
+            PersistSingleBooleanOption(TestMonitorClientConstants.StoreAndForwardWhenDisconnectedFromServerPath, Instance.StoreAndForwardWhenDisconnectedFromServer, persistedOptions);
+            PersistSingleBooleanOption(TestMonitorClientConstants.EnableAssetUtilizationTrackingOptionsPath, Instance.AssetUtilizationTrackingEnabled, persistedOptions);
         }
 
         private void PersistSingleBooleanOption(string persistedOptionKey, bool valueToPersist, PropertyObject sequenceContext)
         {
             // For example, "ReportData" is written to
             // Parameters.ModelPlugin.PluginSpecific.Options.ReportData.
-            var pluginOptionsProperty = "Parameters.ModelPlugin.PluginSpecific.Options." + persistedOptionKey;
+            var pluginOptionsProperty = TestMonitorClientConstants.PluginSpecificOptionsPath + persistedOptionKey;
 
             sequenceContext.SetValBoolean(pluginOptionsProperty, PropertyOptions.PropOption_NoOptions, valueToPersist);
         }

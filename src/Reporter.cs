@@ -172,15 +172,15 @@ namespace NationalInstruments.Skyline.TestMonitorClient
         {
             _localizedStatusStringBindings = new Dictionary<string, string>
             {
-                {"Done", done },
-                {"Skipped", skipped},
-                {"Passed", passed },
-                {"Failed", failed },
-                {"Error", error },
-                {"Running", running },
-                {"Looping", looping },
-                {"Terminated", terminated },
-                {"Waiting", waiting }
+                {TestMonitorClientConstants.DoneStatusName, done },
+                {TestMonitorClientConstants.SkippedStatusName, skipped},
+                {TestMonitorClientConstants.PassedStatusName, passed },
+                {TestMonitorClientConstants.FailedStatusName, failed },
+                {TestMonitorClientConstants.ErrorStatusName, error },
+                {TestMonitorClientConstants.RunningStatusName, running },
+                {TestMonitorClientConstants.LoopingStatusName, looping },
+                {TestMonitorClientConstants.TerminatedStatusName, terminated },
+                {TestMonitorClientConstants.WaitingStatusName, waiting }
             };
         }
 
@@ -190,36 +190,36 @@ namespace NationalInstruments.Skyline.TestMonitorClient
             _result.ProgramName = Path.GetFileName(programFile);
             // This throws KeyNotFoundException unless the localization bindings were set before
             // this call.
-            _result.Status = new Status() { StatusType = StatusType.RUNNING, StatusName = _localizedStatusStringBindings["Running"] };
+            _result.Status = new Status() { StatusType = StatusType.RUNNING, StatusName = _localizedStatusStringBindings[TestMonitorClientConstants.RunningStatusName] };
             _result.StartedAt = GetDateTimeFromTestStandFormat(startTime, startDate).ToUniversalTime();
             _result.Properties = new Dictionary<string, string>
             {
-                {"nitmSource", "niteststand" },
-                {"nitmTestStandStartTime", _result.StartedAt.ToString("o") }
+                {TestMonitorClientConstants.ResultPropertySourceKey, TestMonitorClientConstants.ResultPropertySourceValue },
+                {TestMonitorClientConstants.ResultPropertyTestStandStartTime, _result.StartedAt.ToString("o") }
             };
             _result.Operator = string.IsNullOrEmpty(loginName) ? null : loginName;
 
-            _result.SerialNumber = uut.GetValString("SerialNumber", 0);
-            var testSocketPartNumber = uut.GetValString("PartNumber", 0);
+            _result.SerialNumber = uut.GetValString(TestMonitorClientConstants.UutSerialNumber, 0);
+            var testSocketPartNumber = uut.GetValString(TestMonitorClientConstants.UutPartNumber, 0);
             if (!string.IsNullOrEmpty(testSocketPartNumber))
             {
                 _result.PartNumber = testSocketPartNumber;
             }
 
-            var batchSerialNumber = uut.GetValString("BatchSerialNumber", 0);
+            var batchSerialNumber = uut.GetValString(TestMonitorClientConstants.UutBatchSerialNumber, 0);
             if (!string.IsNullOrEmpty(batchSerialNumber))
             {
                 // Dictionary.Add throws if an AdditionalData name below matches one of these nitm
                 // keys.
-                _result.Properties.Add("nitmBatchSerialNumber", batchSerialNumber);
+                _result.Properties.Add(TestMonitorClientConstants.ResultPropertyBatchSerialNumberKey, batchSerialNumber);
             }
 
             // A negative TestSocketIndex is not reported and is treated as socket 0. That also
             // makes the run eligible for asset tracking and for socket-0 emails.
-            Socket = (int)uut.GetValNumber("TestSocketIndex", 0);
+            Socket = (int)uut.GetValNumber(TestMonitorClientConstants.UutTestSocketIndex, 0);
             if (Socket >= 0)
             {
-                _result.Properties.Add("nitmTestSocketIndex", Socket.ToString());
+                _result.Properties.Add(TestMonitorClientConstants.ResultPropertyTestSocketIndexKey, Socket.ToString());
             }
             else
             {
@@ -228,24 +228,24 @@ namespace NationalInstruments.Skyline.TestMonitorClient
 
             if (!string.IsNullOrEmpty(processModelName))
             {
-                _result.Properties.Add("nitmProcessModel", processModelName);
-                if (processModelName == "Batch")
+                _result.Properties.Add(TestMonitorClientConstants.ResultPropertyProcessModelNameKey, processModelName);
+                if (processModelName == TestMonitorClientConstants.BatchProcessModelName)
                 {
                     // For the Batch model, CreateBatchId or SetCurrentBatchId must be called
                     // first, or nitmBatchId is sent as null.
-                    _result.Properties.Add("nitmBatchId", _currentBatchId);
+                    _result.Properties.Add(TestMonitorClientConstants.ResultPropertyBatchIdKey, _currentBatchId);
                 }
             }
 
-            _result.Properties.Add("nitmTestSocketCount", socketCount.ToString());
+            _result.Properties.Add(TestMonitorClientConstants.ResultPropertySocketCount, socketCount.ToString());
 
-            var numAdditionalDataProps = uut.GetNumSubProperties("AdditionalData");
+            var numAdditionalDataProps = uut.GetNumSubProperties(TestMonitorClientConstants.UutAdditionalData);
             for (int i = 0; i < numAdditionalDataProps; i++)
             {
                 // A string name/value pair is the lowest common denominator that can be
                 // be retrieved as its own PropertyObject.
-                string name = uut.GetNthSubPropertyName("AdditionalData", i, 0);
-                if (uut.GetNthSubProperty("AdditionalData", i, 0).TryGetValueAsString(out string value))
+                string name = uut.GetNthSubPropertyName(TestMonitorClientConstants.UutAdditionalData, i, 0);
+                if (uut.GetNthSubProperty(TestMonitorClientConstants.UutAdditionalData, i, 0).TryGetValueAsString(out string value))
                 {
                     _result.Properties.Add(name, value);
                 }
@@ -361,7 +361,7 @@ namespace NationalInstruments.Skyline.TestMonitorClient
                 var parentId = (int)parentIds.GetValNumberByOffset(i, 0);
                 // Thread-complete markers are not steps and must not go through
                 // GetStepFromPropertyObject.
-                if (result.Exists("TS.ThreadComplete", 0))
+                if (result.Exists(TestMonitorClientConstants.StepThreadComplete, 0))
                 {
                     // We don't care about filtering removed steps because the deltas only ever contain new, updated, or incomplete steps.
                     continue;
@@ -456,7 +456,7 @@ namespace NationalInstruments.Skyline.TestMonitorClient
             }
             // This throws KeyNotFoundException if GetTestStandStatusLocalizationSettings has not
             // been called with a binding for "Terminated".
-            var terminatedStatusString = _localizedStatusStringBindings["Terminated"];
+            var terminatedStatusString = _localizedStatusStringBindings[TestMonitorClientConstants.TerminatedStatusName];
             var incompleteStepUpdates = _incompleteSteps.Values.Select(incompleteStepRequest =>
             {
                 var updateRequest = ConvertToUpdate(incompleteStepRequest);
@@ -467,10 +467,10 @@ namespace NationalInstruments.Skyline.TestMonitorClient
                 };
                 // Any data parameter that holds a "status" entry is rewritten too, so the step's
                 // data agrees with its new TERMINATED status.
-                var statusParameterPairs = updateRequest.Data.Parameters.Where((dataParameter) => dataParameter.ContainsKey("status"));
+                var statusParameterPairs = updateRequest.Data.Parameters.Where((dataParameter) => dataParameter.ContainsKey(TestMonitorClientConstants.DataParameterStatusKey));
                 foreach (var statusParameterPair in statusParameterPairs)
                 {
-                    statusParameterPair["status"] = terminatedStatusString;
+                    statusParameterPair[TestMonitorClientConstants.DataParameterStatusKey] = terminatedStatusString;
                 }
                 return updateRequest;
             }).ToList();
@@ -617,11 +617,11 @@ namespace NationalInstruments.Skyline.TestMonitorClient
             try
             {
                 var reportPath = defaultReporterReference
-                    .GetPropertyObject("PluginSpecific.RuntimeVariables.PerSocket", 0)
+                    .GetPropertyObject(TestMonitorClientConstants.PerSocketPluginList, 0)
                     .GetPropertyObjectByOffset(socketIndex, 0)
-                    .GetValString("Path", 0);
+                    .GetValString(TestMonitorClientConstants.DefaultReportFilePath, 0);
 
-                var resultId = runtimeVariables.GetValString("CurrentRunId", 0);
+                var resultId = runtimeVariables.GetValString(TestMonitorClientConstants.CurrentThreadLatestRunId, 0);
 
                 if (!string.IsNullOrEmpty(reportPath))
                 {
@@ -724,13 +724,13 @@ namespace NationalInstruments.Skyline.TestMonitorClient
 
         private static DateTime GetDateTimeFromTestStandFormat(NationalInstruments.TestStand.Interop.API.PropertyObject time, NationalInstruments.TestStand.Interop.API.PropertyObject date)
         {
-            int year = (int)date.GetValNumber("Year", 0);
-            int month = (int)date.GetValNumber("Month", 0);
-            int day = (int)date.GetValNumber("MonthDay", 0);
-            int hours = (int)time.GetValNumber("Hours", 0);
-            int minutes = (int)time.GetValNumber("Minutes", 0);
-            int seconds = (int)time.GetValNumber("Seconds", 0);
-            int milliseconds = (int)time.GetValNumber("Milliseconds", 0);
+            int year = (int)date.GetValNumber(TestMonitorClientConstants.DateYearName, 0);
+            int month = (int)date.GetValNumber(TestMonitorClientConstants.DateMonthName, 0);
+            int day = (int)date.GetValNumber(TestMonitorClientConstants.DateMonthDayName, 0);
+            int hours = (int)time.GetValNumber(TestMonitorClientConstants.TimeHoursName, 0);
+            int minutes = (int)time.GetValNumber(TestMonitorClientConstants.TimeMinutesName, 0);
+            int seconds = (int)time.GetValNumber(TestMonitorClientConstants.TimeSecondsName, 0);
+            int milliseconds = (int)time.GetValNumber(TestMonitorClientConstants.TimeMillisecondsName, 0);
 
             // TestStand reports local time. Callers convert it to UTC, and out-of-range parts
             // throw ArgumentOutOfRangeException.
@@ -745,10 +745,10 @@ namespace NationalInstruments.Skyline.TestMonitorClient
                 try
                 {
                     var plugin = pluginList.GetPropertyObjectByOffset(i, 0);
-                    var sequenceFileName = plugin.GetValString("Base.SequenceFileName", 0);
+                    var sequenceFileName = plugin.GetValString(TestMonitorClientConstants.PluginSequenceFileName, 0);
                     // Only the stock report generator plugin is recognized, matched by exact file
                     // name.
-                    if (sequenceFileName == "NI_ReportGenerator.seq")
+                    if (sequenceFileName == TestMonitorClientConstants.DefaultReportProgramName)
                     {
                         return plugin;
                     }
@@ -798,7 +798,7 @@ namespace NationalInstruments.Skyline.TestMonitorClient
             }
 
             // This should only be executed once, and only in the root step.
-            if (result.Exists("TS.Provisional", 0) && _rootStepId == null)
+            if (result.Exists(TestMonitorClientConstants.StepIsProvisional, 0) && _rootStepId == null)
             {
                 _rootStepId = stepId;
             }
@@ -806,19 +806,19 @@ namespace NationalInstruments.Skyline.TestMonitorClient
             var createRequest = new StepCreateRequest()
             {
                 StepId = stepId,
-                Name = result.GetFormattedValue("TS.StepName", 0, string.Empty, true, ""),
+                Name = result.GetFormattedValue(TestMonitorClientConstants.StepName, 0, string.Empty, true, ""),
 
                 ParentId = IsExecutionRoot(stepId) ? null : FullyQualifiedId(parentId),
                 ResultId = _resultId,
 
-                StartedAt = _engineInitializationTimestamp.AddSeconds(result.GetValNumber("TS.StartTime", 0)),
+                StartedAt = _engineInitializationTimestamp.AddSeconds(result.GetValNumber(TestMonitorClientConstants.StepStartTime, 0)),
                 Status = status,
-                StepType = result.GetFormattedValue("TS.StepType", 0, string.Empty, true, ""),
+                StepType = result.GetFormattedValue(TestMonitorClientConstants.StepType, 0, string.Empty, true, ""),
                 TotalTimeInSeconds = GetTotalTime(result),
 
                 Inputs = inputs,
                 Outputs = outputs,
-                DataModel = "TestStand",
+                DataModel = TestMonitorClientConstants.TestMonitorDataModelName,
                 Data = StepDataBuilder.Build(data)
             };
             // GetFileIds adds to _result.FileIds in place and returns that same list, so file ids
@@ -830,12 +830,12 @@ namespace NationalInstruments.Skyline.TestMonitorClient
 
         private static double GetTotalTime(NationalInstruments.TestStand.Interop.API.PropertyObject step)
         {
-            return step.GetValNumber("TS.TotalTime", 0);
+            return step.GetValNumber(TestMonitorClientConstants.StepTotalTime, 0);
         }
 
         private Status GetStatus(NationalInstruments.TestStand.Interop.API.PropertyObject step)
         {
-            string getStatus = step.GetFormattedValue("Status", 0, string.Empty, true, "");
+            string getStatus = step.GetFormattedValue(TestMonitorClientConstants.StepStatus, 0, string.Empty, true, "");
 
             var statusType = ParseStatus(getStatus);
 
@@ -884,22 +884,22 @@ namespace NationalInstruments.Skyline.TestMonitorClient
 
                 // The key has to match the text that FullyQualifiedId produces for a step, or the
                 // step gets empty inputs and outputs.
-                var key = FullyQualifiedId((int)subStep.GetValNumber("Id", 0));
+                var key = FullyQualifiedId((int)subStep.GetValNumber(TestMonitorClientConstants.ModulePropertiesIdPath, 0));
                 moduleInputs[key] = new Dictionary<string, NationalInstruments.TestStand.Interop.API.PropertyObject>();
 
-                var parameters = subStep.GetPropertyObject("Parameters", 0);
+                var parameters = subStep.GetPropertyObject(TestMonitorClientConstants.ModulePropertiesParametersPath, 0);
                 var subInputs = parameters.GetNumElements();
 
                 for (int j = 0; j < subInputs; j++)
                 {
                     var param = parameters.GetPropertyObjectByOffset(j, 0);
                     var paramName = param.Name;
-                    if (paramName.EndsWith("[In]", StringComparison.Ordinal))
+                    if (paramName.EndsWith(TestMonitorClientConstants.ModuleInputIdentifier, StringComparison.Ordinal))
                     {
                         // Strips the suffix plus one more character, so a name like "Voltage [In]"
                         // becomes "Voltage". A name without the extra character before "[In]"
                         // loses its last real character instead.
-                        var strippedKey = paramName.Substring(0, paramName.Length - ("[In]".Length + 1));
+                        var strippedKey = paramName.Substring(0, paramName.Length - (TestMonitorClientConstants.ModuleInputIdentifier.Length + 1));
                         moduleInputs[key][strippedKey] = param;
                     }
                 }
@@ -918,21 +918,21 @@ namespace NationalInstruments.Skyline.TestMonitorClient
             {
                 var subStep = moduleParameters.GetPropertyObjectByOffset(i, 0);
 
-                var key = FullyQualifiedId((int)subStep.GetValNumber("Id", 0));
+                var key = FullyQualifiedId((int)subStep.GetValNumber(TestMonitorClientConstants.ModulePropertiesIdPath, 0));
                 moduleOutputs[key] = new Dictionary<string, NationalInstruments.TestStand.Interop.API.PropertyObject>();
 
-                var parameters = subStep.GetPropertyObject("Parameters", 0);
+                var parameters = subStep.GetPropertyObject(TestMonitorClientConstants.ModulePropertiesParametersPath, 0);
                 var subInputs = parameters.GetNumElements();
 
                 for (int j = 0; j < subInputs; j++)
                 {
                     var param = parameters.GetPropertyObjectByOffset(j, 0);
                     var paramName = param.Name;
-                    if (paramName.EndsWith("[Out]", StringComparison.Ordinal))
+                    if (paramName.EndsWith(TestMonitorClientConstants.ModuleOutputIdentifier, StringComparison.Ordinal))
                     {
                         // Strips "[Out]" plus one more character, the same rule as for inputs, so
                         // "Reading [Out]" becomes "Reading".
-                        var strippedKey = paramName.Substring(0, paramName.Length - ("[Out]".Length + 1));
+                        var strippedKey = paramName.Substring(0, paramName.Length - (TestMonitorClientConstants.ModuleOutputIdentifier.Length + 1));
                         moduleOutputs[key][strippedKey] = param;
                     }
                 }
@@ -943,7 +943,7 @@ namespace NationalInstruments.Skyline.TestMonitorClient
 
         private string GetStepId(NationalInstruments.TestStand.Interop.API.PropertyObject step)
         {
-            return FullyQualifiedId((int)step.GetValNumber("TS.Id", 0));
+            return FullyQualifiedId((int)step.GetValNumber(TestMonitorClientConstants.StepInternalId, 0));
         }
 
         [SuppressMessage("Globalization", "CA1305:Specify IFormatProvider", Justification = "Suppressed to enable code analysis ruleset. Evaluate and potentially fix.")]
@@ -998,12 +998,12 @@ namespace NationalInstruments.Skyline.TestMonitorClient
         {
             try
             {
-                var additionalResults = result.GetPropertyObject("AdditionalResults", 0);
+                var additionalResults = result.GetPropertyObject(TestMonitorClientConstants.StepAdditionalResultsArray, 0);
                 var numResults = additionalResults.GetNumElements();
                 for (int i = 0; i < numResults; i++)
                 {
                     var node = additionalResults.GetPropertyObjectByOffset(i, 0);
-                    if (node.Name == "NI.SYSTEMLINK.TESTMONITOR.FILE")
+                    if (node.Name == TestMonitorClientConstants.FileAttachmentAdditionalResultName)
                     {
                         // A scalar node reads directly. A list node throws COMException on the
                         // string read, and that exception is what leads to the element-by-element
@@ -1053,39 +1053,39 @@ namespace NationalInstruments.Skyline.TestMonitorClient
             }
 
             // For matching localized status
-            if (MatchesKnownStatus(status, "Done"))
+            if (MatchesKnownStatus(status, TestMonitorClientConstants.DoneStatusName))
             {
                 return StatusType.DONE;
             }
-            if (MatchesKnownStatus(status, "Skipped"))
+            if (MatchesKnownStatus(status, TestMonitorClientConstants.SkippedStatusName))
             {
                 return StatusType.SKIPPED;
             }
-            if (MatchesKnownStatus(status, "Passed"))
+            if (MatchesKnownStatus(status, TestMonitorClientConstants.PassedStatusName))
             {
                 return StatusType.PASSED;
             }
-            if (MatchesKnownStatus(status, "Failed"))
+            if (MatchesKnownStatus(status, TestMonitorClientConstants.FailedStatusName))
             {
                 return StatusType.FAILED;
             }
-            if (MatchesKnownStatus(status, "Error"))
+            if (MatchesKnownStatus(status, TestMonitorClientConstants.ErrorStatusName))
             {
                 return StatusType.ERROR;
             }
-            if (MatchesKnownStatus(status, "Running"))
+            if (MatchesKnownStatus(status, TestMonitorClientConstants.RunningStatusName))
             {
                 return StatusType.RUNNING;
             }
-            if (MatchesKnownStatus(status, "Looping"))
+            if (MatchesKnownStatus(status, TestMonitorClientConstants.LoopingStatusName))
             {
                 return StatusType.LOOPING;
             }
-            if (MatchesKnownStatus(status, "Terminated"))
+            if (MatchesKnownStatus(status, TestMonitorClientConstants.TerminatedStatusName))
             {
                 return StatusType.TERMINATED;
             }
-            if (MatchesKnownStatus(status, "Waiting"))
+            if (MatchesKnownStatus(status, TestMonitorClientConstants.WaitingStatusName))
             {
                 return StatusType.WAITING;
             }

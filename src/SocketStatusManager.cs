@@ -65,11 +65,11 @@ namespace NationalInstruments.Skyline.TestMonitorClient
             _tagBuffer = _tagManager.CreateWriter(10);
 
             if (result.Properties == null ||
-                !result.Properties.TryGetValue("nitmTestSocketIndex", out var testSocketIndex))
+                !result.Properties.TryGetValue(TestMonitorClientConstants.ResultPropertyTestSocketIndexKey, out var testSocketIndex))
             {
                 // A result with no socket index is treated as socket 0, so it shares a tag path
                 // with the first socket.
-                testSocketIndex = "0";
+                testSocketIndex = TestMonitorClientConstants.SingleThreadedPathSocketIndex;
             }
 
             var testSocketCount = GetActiveTestSocketCount(result);
@@ -132,12 +132,12 @@ namespace NationalInstruments.Skyline.TestMonitorClient
             // Null result or missing property both fall back to one socket; the value is returned
             // unparsed and checked in MarkStaleTagsAsDisabled.
             if (result?.Properties != null &&
-                result.Properties.TryGetValue("nitmTestSocketCount", out var activeTestSockets))
+                result.Properties.TryGetValue(TestMonitorClientConstants.ResultPropertySocketCount, out var activeTestSockets))
             {
                 return activeTestSockets;
             }
 
-            return "1";
+            return TestMonitorClientConstants.SingleThreadedSocketCount;
         }
 
         /// <summary>
@@ -157,21 +157,21 @@ namespace NationalInstruments.Skyline.TestMonitorClient
                 : new Dictionary<string, string>();
 
             // These entries overwrite any same-named keys copied from the result properties.
-            properties["nitmProgramName"] = result.ProgramName;
-            properties["nitmOperator"] = result.Operator;
-            properties["nitmSerialNumber"] = result.SerialNumber;
+            properties[TestMonitorClientConstants.StatusTagPropertyProgramNameKey] = result.ProgramName;
+            properties[TestMonitorClientConstants.ResultPropertyOperatorKey] = result.Operator;
+            properties[TestMonitorClientConstants.ResultPropertySerialNumberKey] = result.SerialNumber;
             if (!string.IsNullOrEmpty(resultId))
             {
                 // The ID is added only when present, but the hyperlink below is always built and
                 // ends with an empty ID if none was given.
-                properties["nitmResultId"] = resultId;
+                properties[TestMonitorClientConstants.StatusTagPropertyResultIdKey] = resultId;
             }
 
             // Include hostname for finding a specific test monitor client install.
-            properties["nitmHostname"] = hostname;
-            properties["displayName"] = StatusTagDisplayName;
+            properties[TestMonitorClientConstants.StatusTagPropertyHostnameKey] = hostname;
+            properties[TestMonitorClientConstants.StatusTagDisplayNameKey] = StatusTagDisplayName;
             // Example: resultId "r1" gives "#testmonitor/testresults/testresult/r1".
-            properties["hyperlink"] = "#testmonitor/testresults/testresult/" + resultId;
+            properties[TestMonitorClientConstants.StatusTagHyperlinkKey] = "#testmonitor/testresults/testresult/" + resultId;
 
             return properties;
         }
@@ -191,7 +191,7 @@ namespace NationalInstruments.Skyline.TestMonitorClient
 
             // Stale-tag queries search for this keyword, so removing it would hide the tag from
             // MarkStaleTagsAsDisabled.
-            keywords.Add("nitmSocketStatus");
+            keywords.Add(TestMonitorClientConstants.StatusTagKeywordIdentifier);
             return keywords;
         }
 
@@ -217,7 +217,7 @@ namespace NationalInstruments.Skyline.TestMonitorClient
             try
             {
                 // Only this system's tags with the socket-status keyword are returned.
-                var tags = _tagManager.Query(systemId + ".*", new List<string>() { "nitmSocketStatus" }, null);
+                var tags = _tagManager.Query(systemId + ".*", new List<string>() { TestMonitorClientConstants.StatusTagKeywordIdentifier }, null);
                 if (tags == null)
                 {
                     return;
@@ -228,11 +228,11 @@ namespace NationalInstruments.Skyline.TestMonitorClient
                     foreach (var tagData in tagList)
                     {
                         if (tagData.Properties == null ||
-                            !tagData.Properties.TryGetValue("nitmTestSocketIndex", out var index))
+                            !tagData.Properties.TryGetValue(TestMonitorClientConstants.ResultPropertyTestSocketIndexKey, out var index))
                         {
                             // A tag without an index counts as socket 0, so it is disabled only
                             // when the socket count parses to 0 or less.
-                            index = "0";
+                            index = TestMonitorClientConstants.SingleThreadedPathSocketIndex;
                         }
 
                         // If either value fails to parse, the tag is left alone. Example: count
@@ -243,7 +243,7 @@ namespace NationalInstruments.Skyline.TestMonitorClient
                         {
                             // Disable this tag by writing a value of "Disabled"
                             var stringTagWriter = new StringTagValueWriter(_tagBuffer, tagData.Path);
-                            stringTagWriter.Write("Disabled");
+                            stringTagWriter.Write(TestMonitorClientConstants.DisabledSocketStatus);
                         }
                     }
                 }

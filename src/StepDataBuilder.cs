@@ -29,7 +29,7 @@ namespace NationalInstruments.Skyline.TestMonitorClient
 
         private static List<Dictionary<string, string>> BuildParameters(PropertyObject data)
         {
-            PropertyObject parameters = data.GetPropertyObject("Parameters", PropertyOptions.PropOption_NoOptions);
+            PropertyObject parameters = data.GetPropertyObject(TestMonitorClientConstants.StepDataParameters, PropertyOptions.PropOption_NoOptions);
             int numParams = parameters.GetNumElements();
             List<Dictionary<string, string>> pms = new List<Dictionary<string, string>>();
             // Parameters are taken by offset, so list order follows the stored element order.
@@ -56,7 +56,7 @@ namespace NationalInstruments.Skyline.TestMonitorClient
 
         private static string GetReportText(PropertyObject data)
         {
-            var text = data.GetValString("Text", PropertyOptions.PropOption_NoOptions);
+            var text = data.GetValString(TestMonitorClientConstants.StepDataText, PropertyOptions.PropOption_NoOptions);
             if (string.IsNullOrEmpty(text))
             {
                 // An empty string is turned into null so the field is left out.

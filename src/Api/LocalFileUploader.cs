@@ -18,7 +18,7 @@ namespace NationalInstruments.Skyline.TestMonitorClient.Api
             var properties = new Dictionary<string, string>();
             if (!string.IsNullOrEmpty(minionId))
             {
-                properties["minionId"] = minionId;
+                properties[TestMonitorClientConstants.FileIngestionMinionIdPropertyKey] = minionId;
             }
 
             using (var handle = NativeMethods.CreateFileStoreInstance())

@@ -98,9 +98,9 @@ namespace NationalInstruments.Skyline.TestMonitorClient.Steps
             foreach (var template in messageTemplates)
             {
                 PropertyObject templateObject = context.Engine.NewPropertyObject(PropertyValueTypes.PropValType_Number, false, "", 0);
-                templateObject.SetValString("Id", 1, template.Id);
-                templateObject.SetValString("Name", 1, template.DisplayName ?? string.Empty);
-                templateObject.SetValString("Description", 1, "Notification Message Template");
+                templateObject.SetValString(TestMonitorClientConstants.TemplateIdPath, 1, template.Id);
+                templateObject.SetValString(TestMonitorClientConstants.TemplateNamePath, 1, template.DisplayName ?? string.Empty);
+                templateObject.SetValString(TestMonitorClientConstants.TemplateDescriptionPath, 1, "Notification Message Template");
                 templates.SetPropertyObjectByOffset(offset, 1, templateObject);
                 offset++;
             }
@@ -125,16 +125,16 @@ namespace NationalInstruments.Skyline.TestMonitorClient.Steps
             foreach (var group in apiAddressGroups)
             {
                 PropertyObject groupObject = context.Engine.NewPropertyObject(PropertyValueTypes.PropValType_Number, false, "", 0);
-                groupObject.SetValString("Id", 1, group.Id);
+                groupObject.SetValString(TestMonitorClientConstants.AddressGroupIdPath, 1, group.Id);
                 // Unlike templates and strategies, a null group name is passed through as-is.
-                groupObject.SetValString("Name", 1, group.DisplayName);
+                groupObject.SetValString(TestMonitorClientConstants.AddressGroupNamePath, 1, group.DisplayName);
                 // Each group carries its To, Cc and Bcc addresses as separate string arrays.
                 PropertyObject toEmailAddresses = ConvertToPropertyObject(group.GetToAddresses(), context.Engine);
-                groupObject.SetPropertyObject("ToAddresses", 1, toEmailAddresses);
+                groupObject.SetPropertyObject(TestMonitorClientConstants.AddressGroupToAddressesPath, 1, toEmailAddresses);
                 PropertyObject ccEmailAddresses = ConvertToPropertyObject(group.GetCcAddresses(), context.Engine);
-                groupObject.SetPropertyObject("CcAddresses", 1, ccEmailAddresses);
+                groupObject.SetPropertyObject(TestMonitorClientConstants.AddressGroupCcAddressesPath, 1, ccEmailAddresses);
                 PropertyObject bccEmailAddresses = ConvertToPropertyObject(group.GetBccAddresses(), context.Engine);
-                groupObject.SetPropertyObject("BccAddresses", 1, bccEmailAddresses);
+                groupObject.SetPropertyObject(TestMonitorClientConstants.AddressGroupBccAddressesPath, 1, bccEmailAddresses);
                 addressGroups.SetPropertyObjectByOffset(groupOffset, 1, groupObject);
                 groupOffset++;
             }
@@ -159,9 +159,9 @@ namespace NationalInstruments.Skyline.TestMonitorClient.Steps
             foreach (var strategy in notificationStrategies)
             {
                 PropertyObject strategyObject = context.Engine.NewPropertyObject(PropertyValueTypes.PropValType_Number, false, "", 0);
-                strategyObject.SetValString("Id", 1, strategy.Id);
-                strategyObject.SetValString("Name", 1, strategy.DisplayName ?? string.Empty);
-                strategyObject.SetValString("Description", 1, strategy.Description ?? string.Empty);
+                strategyObject.SetValString(TestMonitorClientConstants.NotificationStrategyIdPath, 1, strategy.Id);
+                strategyObject.SetValString(TestMonitorClientConstants.NotificationStrategyNamePath, 1, strategy.DisplayName ?? string.Empty);
+                strategyObject.SetValString(TestMonitorClientConstants.NotificationStrategyDescriptionPath, 1, strategy.Description ?? string.Empty);
                 notificationStategies.SetPropertyObjectByOffset(strategyOffset, 1, strategyObject);
                 strategyOffset++;
             }
