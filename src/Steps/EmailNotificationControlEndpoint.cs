@@ -98,14 +98,14 @@ namespace NationalInstruments.Skyline.TestMonitorClient.Steps
             foreach (var template in messageTemplates)
             {
                 PropertyObject templateObject = context.Engine.NewPropertyObject(PropertyValueTypes.PropValType_Number, false, "", 0);
-                templateObject.SetValString(TestMonitorClientConstants.TemplateIdPath, 1, template.Id);
-                templateObject.SetValString(TestMonitorClientConstants.TemplateNamePath, 1, template.DisplayName ?? string.Empty);
-                templateObject.SetValString(TestMonitorClientConstants.TemplateDescriptionPath, 1, "Notification Message Template");
-                templates.SetPropertyObjectByOffset(offset, 1, templateObject);
+                templateObject.SetValString(TestMonitorClientConstants.TemplateIdPath, PropertyOptions.PropOption_InsertIfMissing, template.Id);
+                templateObject.SetValString(TestMonitorClientConstants.TemplateNamePath, PropertyOptions.PropOption_InsertIfMissing, template.DisplayName ?? string.Empty);
+                templateObject.SetValString(TestMonitorClientConstants.TemplateDescriptionPath, PropertyOptions.PropOption_InsertIfMissing, "Notification Message Template");
+                templates.SetPropertyObjectByOffset(offset, PropertyOptions.PropOption_InsertIfMissing, templateObject);
                 offset++;
             }
 
-            (context as PropertyObject).SetPropertyObject(location, 1, templates);
+            (context as PropertyObject).SetPropertyObject(location, PropertyOptions.PropOption_InsertIfMissing, templates);
             return templates;
         }
 
@@ -125,21 +125,21 @@ namespace NationalInstruments.Skyline.TestMonitorClient.Steps
             foreach (var group in apiAddressGroups)
             {
                 PropertyObject groupObject = context.Engine.NewPropertyObject(PropertyValueTypes.PropValType_Number, false, "", 0);
-                groupObject.SetValString(TestMonitorClientConstants.AddressGroupIdPath, 1, group.Id);
+                groupObject.SetValString(TestMonitorClientConstants.AddressGroupIdPath, PropertyOptions.PropOption_InsertIfMissing, group.Id);
                 // Unlike templates and strategies, a null group name is passed through as-is.
-                groupObject.SetValString(TestMonitorClientConstants.AddressGroupNamePath, 1, group.DisplayName);
+                groupObject.SetValString(TestMonitorClientConstants.AddressGroupNamePath, PropertyOptions.PropOption_InsertIfMissing, group.DisplayName);
                 // Each group carries its To, Cc and Bcc addresses as separate string arrays.
                 PropertyObject toEmailAddresses = ConvertToPropertyObject(group.GetToAddresses(), context.Engine);
-                groupObject.SetPropertyObject(TestMonitorClientConstants.AddressGroupToAddressesPath, 1, toEmailAddresses);
+                groupObject.SetPropertyObject(TestMonitorClientConstants.AddressGroupToAddressesPath, PropertyOptions.PropOption_InsertIfMissing, toEmailAddresses);
                 PropertyObject ccEmailAddresses = ConvertToPropertyObject(group.GetCcAddresses(), context.Engine);
-                groupObject.SetPropertyObject(TestMonitorClientConstants.AddressGroupCcAddressesPath, 1, ccEmailAddresses);
+                groupObject.SetPropertyObject(TestMonitorClientConstants.AddressGroupCcAddressesPath, PropertyOptions.PropOption_InsertIfMissing, ccEmailAddresses);
                 PropertyObject bccEmailAddresses = ConvertToPropertyObject(group.GetBccAddresses(), context.Engine);
-                groupObject.SetPropertyObject(TestMonitorClientConstants.AddressGroupBccAddressesPath, 1, bccEmailAddresses);
-                addressGroups.SetPropertyObjectByOffset(groupOffset, 1, groupObject);
+                groupObject.SetPropertyObject(TestMonitorClientConstants.AddressGroupBccAddressesPath, PropertyOptions.PropOption_InsertIfMissing, bccEmailAddresses);
+                addressGroups.SetPropertyObjectByOffset(groupOffset, PropertyOptions.PropOption_InsertIfMissing, groupObject);
                 groupOffset++;
             }
 
-            (context as PropertyObject).SetPropertyObject(location, 1, addressGroups);
+            (context as PropertyObject).SetPropertyObject(location, PropertyOptions.PropOption_InsertIfMissing, addressGroups);
             return addressGroups;
         }
 
@@ -159,14 +159,14 @@ namespace NationalInstruments.Skyline.TestMonitorClient.Steps
             foreach (var strategy in notificationStrategies)
             {
                 PropertyObject strategyObject = context.Engine.NewPropertyObject(PropertyValueTypes.PropValType_Number, false, "", 0);
-                strategyObject.SetValString(TestMonitorClientConstants.NotificationStrategyIdPath, 1, strategy.Id);
-                strategyObject.SetValString(TestMonitorClientConstants.NotificationStrategyNamePath, 1, strategy.DisplayName ?? string.Empty);
-                strategyObject.SetValString(TestMonitorClientConstants.NotificationStrategyDescriptionPath, 1, strategy.Description ?? string.Empty);
-                notificationStategies.SetPropertyObjectByOffset(strategyOffset, 1, strategyObject);
+                strategyObject.SetValString(TestMonitorClientConstants.NotificationStrategyIdPath, PropertyOptions.PropOption_InsertIfMissing, strategy.Id);
+                strategyObject.SetValString(TestMonitorClientConstants.NotificationStrategyNamePath, PropertyOptions.PropOption_InsertIfMissing, strategy.DisplayName ?? string.Empty);
+                strategyObject.SetValString(TestMonitorClientConstants.NotificationStrategyDescriptionPath, PropertyOptions.PropOption_InsertIfMissing, strategy.Description ?? string.Empty);
+                notificationStategies.SetPropertyObjectByOffset(strategyOffset, PropertyOptions.PropOption_InsertIfMissing, strategyObject);
                 strategyOffset++;
             }
 
-            (context as PropertyObject).SetPropertyObject(location, 1, notificationStategies);
+            (context as PropertyObject).SetPropertyObject(location, PropertyOptions.PropOption_InsertIfMissing, notificationStategies);
             return notificationStategies;
         }
 
@@ -289,7 +289,7 @@ namespace NationalInstruments.Skyline.TestMonitorClient.Steps
             int offset = 0;
             foreach (var str in list ?? Enumerable.Empty<string>())
             {
-                propertyObject.SetValStringByOffset(offset, 1, str);
+                propertyObject.SetValStringByOffset(offset, PropertyOptions.PropOption_InsertIfMissing, str);
                 offset++;
             }
 

@@ -33,14 +33,14 @@ namespace NationalInstruments.Skyline.TestMonitorClient.Steps
             base.Initialize();
 
             // Specify the expected type of the expression that is being edited.
-            recipientExpressionTextBox.SetValidEvaluationTypes(Engine.NewEvaluationTypes(4));
-            // Unlike the recipient box, the ID boxes share the evaluation type 4100 and allow an
+            recipientExpressionTextBox.SetValidEvaluationTypes(Engine.NewEvaluationTypes((int) EvalTypeMasks.StringType));
+            // Unlike the recipient box, the ID boxes also accept paths and allow an
             // empty expression, matching their labels as optional fields.
-            templateIdExpressionTextBox.SetValidEvaluationTypes(Engine.NewEvaluationTypes(4100));
+            templateIdExpressionTextBox.SetValidEvaluationTypes(Engine.NewEvaluationTypes((int) EvalTypeMasks.StringType | (int) EvalTypeMasks.PathType));
             templateIdExpressionTextBox.AllowEmpty = true;
-            addressGroupIdExpressionTextBox.SetValidEvaluationTypes(Engine.NewEvaluationTypes(4100));
+            addressGroupIdExpressionTextBox.SetValidEvaluationTypes(Engine.NewEvaluationTypes((int) EvalTypeMasks.StringType | (int) EvalTypeMasks.PathType));
             addressGroupIdExpressionTextBox.AllowEmpty = true;
-            notificationStrategyIdExpressionTextBox.SetValidEvaluationTypes(Engine.NewEvaluationTypes(4100));
+            notificationStrategyIdExpressionTextBox.SetValidEvaluationTypes(Engine.NewEvaluationTypes((int) EvalTypeMasks.StringType | (int) EvalTypeMasks.PathType));
             notificationStrategyIdExpressionTextBox.AllowEmpty = true;
 
             // Assign a property specifier to controls that edit simple step properties so that the control can automatically refresh.
