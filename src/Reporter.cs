@@ -835,26 +835,26 @@ namespace NationalInstruments.Skyline.TestMonitorClient
 
         private Status GetStatus(NationalInstruments.TestStand.Interop.API.PropertyObject step)
         {
-            string getStatus = step.GetFormattedValue(TestMonitorClientConstants.StepStatus, 0, string.Empty, true, "");
+            string statusText = step.GetFormattedValue(TestMonitorClientConstants.StepStatus, 0, string.Empty, true, "");
 
-            var statusType = ParseStatus(getStatus);
+            var statusType = ParseStatus(statusText);
 
             // StatusName is set only when the text maps to a localized string that differs from
             // it. If the English name already matches, StatusName is left null. An unknown status
             // keeps the raw text as StatusName.
             if (statusType != StatusType.UNKNOWN)
             {
-                if (_localizedStatusStringBindings.TryGetValue(getStatus, out string localizedStatusName) &&
-                    !getStatus.Equals(localizedStatusName, StringComparison.Ordinal))
+                if (_localizedStatusStringBindings.TryGetValue(statusText, out string localizedStatusName) &&
+                    !statusText.Equals(localizedStatusName, StringComparison.Ordinal))
                 {
-                    getStatus = localizedStatusName;
+                    statusText = localizedStatusName;
                 }
                 else
                 {
-                    getStatus = null;
+                    statusText = null;
                 }
             }
-            return new Status { StatusName = getStatus, StatusType = statusType };
+            return new Status { StatusName = statusText, StatusType = statusType };
         }
 
         /// <summary>
@@ -888,9 +888,9 @@ namespace NationalInstruments.Skyline.TestMonitorClient
                 moduleInputs[key] = new Dictionary<string, NationalInstruments.TestStand.Interop.API.PropertyObject>();
 
                 var parameters = subStep.GetPropertyObject(TestMonitorClientConstants.ModulePropertiesParametersPath, 0);
-                var subInputs = parameters.GetNumElements();
+                var numParameters = parameters.GetNumElements();
 
-                for (int j = 0; j < subInputs; j++)
+                for (int j = 0; j < numParameters; j++)
                 {
                     var param = parameters.GetPropertyObjectByOffset(j, 0);
                     var paramName = param.Name;
@@ -922,9 +922,9 @@ namespace NationalInstruments.Skyline.TestMonitorClient
                 moduleOutputs[key] = new Dictionary<string, NationalInstruments.TestStand.Interop.API.PropertyObject>();
 
                 var parameters = subStep.GetPropertyObject(TestMonitorClientConstants.ModulePropertiesParametersPath, 0);
-                var subInputs = parameters.GetNumElements();
+                var numParameters = parameters.GetNumElements();
 
-                for (int j = 0; j < subInputs; j++)
+                for (int j = 0; j < numParameters; j++)
                 {
                     var param = parameters.GetPropertyObjectByOffset(j, 0);
                     var paramName = param.Name;

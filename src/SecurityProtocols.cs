@@ -20,12 +20,12 @@ namespace NationalInstruments.Skyline.TestMonitorClient
                     System.Environment.OSVersion.Version.Major == 6 &&
                     System.Environment.OSVersion.Version.Minor == 1;
 
-            // Despite its name, this is true when an explicit protocol set is configured that
+            // True when an explicit protocol set is configured that
             // lacks TLS 1.2; zero means the system default and is left alone.
-            var isTls12Enabled = (int)ServicePointManager.SecurityProtocol != 0 &&
+            var isTls12Disabled = (int)ServicePointManager.SecurityProtocol != 0 &&
                !ServicePointManager.SecurityProtocol.HasFlag(SecurityProtocolType.Tls12);
 
-            if (isWindows7 || isTls12Enabled)
+            if (isWindows7 || isTls12Disabled)
             {
                 // OR keeps every protocol already enabled and only adds TLS 1.2.
                 ServicePointManager.SecurityProtocol |= SecurityProtocolType.Tls12;

@@ -31,7 +31,7 @@ namespace NationalInstruments.Skyline.TestMonitorClient
         {
             PropertyObject parameters = data.GetPropertyObject(TestMonitorClientConstants.StepDataParameters, PropertyOptions.PropOption_NoOptions);
             int numParams = parameters.GetNumElements();
-            List<Dictionary<string, string>> pms = new List<Dictionary<string, string>>();
+            List<Dictionary<string, string>> parameterList = new List<Dictionary<string, string>>();
             // Parameters are taken by offset, so list order follows the stored element order.
             for (int i = 0; i < numParams; i += 1)
             {
@@ -49,9 +49,9 @@ namespace NationalInstruments.Skyline.TestMonitorClient
                         parameter[key] = convertedValue;
                     }
                 }
-                pms.Add(parameter);
+                parameterList.Add(parameter);
             }
-            return pms;
+            return parameterList;
         }
 
         private static string GetReportText(PropertyObject data)
