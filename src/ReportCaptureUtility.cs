@@ -40,7 +40,7 @@ namespace NationalInstruments.Skyline.TestMonitorClient
             catch(ApiException)
             {
                 _offline = true;
-            };
+            }
         }
 
         public async Task<string> CaptureSystemSoftwareReportAsync(string systemId)
